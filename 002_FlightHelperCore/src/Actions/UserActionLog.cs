@@ -1,0 +1,1 @@
+namespace FlightHelper.Core.Actions;

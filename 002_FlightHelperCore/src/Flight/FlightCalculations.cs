@@ -1,0 +1,3 @@
+using FlightHelper.Core.Model;
+
+namespace FlightHelper.Core.Flight;

@@ -1,0 +1,6 @@
+namespace Licensing;
+
+/// <summary>
+/// Ergebnis der Lizenzprüfung.
+/// </summary>
+public enum LicenseResult { Valid, Missing, Unreadable, WrongProduct, Forged }

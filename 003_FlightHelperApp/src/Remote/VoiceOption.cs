@@ -1,0 +1,9 @@
+/*
+ * Describes one selectable voice, shown in lists by its Display text.
+ */
+namespace FlightHelper.App.Remote;
+
+public sealed record VoiceOption(VoiceKind Kind, string Display, string? ModelPath = null, object? Handle = null)
+{
+    public override string ToString() => Display;
+}
