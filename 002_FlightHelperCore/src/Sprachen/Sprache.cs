@@ -11,7 +11,7 @@ public static class Sprache
 {
     private const string Dateiname = "sprache.txt";
 
-    private static readonly Dictionary<string, string> Englisch = new(StringComparer.Ordinal);
+    internal static readonly Dictionary<string, string> Englisch = Tabelle();
 
     public static string Aktuell { get; private set; } = "de";
 
@@ -34,6 +34,19 @@ public static class Sprache
         catch (UnauthorizedAccessException) { }
         Aktuell = Normieren(gespeichert);
         Kultur = CultureInfo.GetCultureInfo(IstEnglisch ? "en-US" : "de-DE");
+    }
+
+    /// <summary>The English table shipped as Englisch.tsv: German text, tab, English text; \n is a line break.</summary>
+    private static Dictionary<string, string> Tabelle()
+    {
+        var tabelle = new Dictionary<string, string>(StringComparer.Ordinal);
+        using var leser = new StreamReader(typeof(Sprache).Assembly.GetManifestResourceStream("FlightHelper.Core.Sprachen.Englisch.tsv")!);
+        while (leser.ReadLine() is { } zeile)
+        {
+            int tab = zeile.IndexOf('\t');
+            if (tab > 0) tabelle[zeile[..tab].Replace("\\n", "\n")] = zeile[(tab + 1)..].Replace("\\n", "\n");
+        }
+        return tabelle;
     }
 
     /// <summary>"en", "EN", "en-GB" … → "en"; everything else → "de".</summary>
