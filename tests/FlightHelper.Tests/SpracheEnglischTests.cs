@@ -35,7 +35,7 @@ public class SpracheEnglischTests
         Assert.True(Sprache.IstEnglisch);
         Assert.Equal("Pattern 1.5 NM abeam, 1,200 ft above the field", Sprache.T(Platzrunde, 1.5, 1200));
         Assert.Equal("FLAPS", Sprache.T("KLAPPEN"));
-        Assert.Equal("Kein Eintrag 1,234.5", Sprache.T("Kein Eintrag {0}", 1234.5));
+        Assert.Equal("Kein Eintrag 1,234.5", Sprache.T("Kein Eintrag {0:N1}", 1234.5));
     });
 
     [Fact]
@@ -45,7 +45,7 @@ public class SpracheEnglischTests
         Assert.Equal("Platzrunde 1,5 NM seitlich, 1.200 ft über Platz", Sprache.T(Platzrunde, 1.5, 1200));
     }
 
-    private const string Literal = @"(@""(?:[^""]|"""")*""|""(?:[^""\\\n]|\\.)*"")";
+    private const string Literal = @"(?<teil>@""(?:[^""]|"""")*""|""(?:[^""\\\n]|\\.)*"")";
 
     /// <summary>Sprache.T( or a bare T( whose first argument is a string literal, possibly joined with +.</summary>
     private static readonly Regex Aufruf = new(@"(?:\bSprache\.|(?<![\w.]))T\(\s*" + Literal + @"(?:\s*\+\s*" + Literal + ")*");
@@ -67,7 +67,7 @@ public class SpracheEnglischTests
                      .Where(d => !d.Contains($"{Path.DirectorySeparatorChar}obj{Path.DirectorySeparatorChar}")))
         foreach (Match treffer in Aufruf.Matches(File.ReadAllText(datei)))
         {
-            var text = string.Concat(treffer.Groups[1].Captures.Select(c => c.Value.StartsWith('@')
+            var text = string.Concat(treffer.Groups["teil"].Captures.Select(c => c.Value.StartsWith('@')
                 ? c.Value[2..^1].Replace("\"\"", "\"")
                 : Regex.Unescape(c.Value[1..^1])));
             if (text.Length == 0) continue;
