@@ -31,6 +31,7 @@ public sealed record Kraftstoffbild(Kraftstoffstand Stand, double? Anteil, strin
                 ? a < 1.0 / 6 ? Kraftstoffstand.Reserve : a < 0.25 ? Kraftstoffstand.Knapp : Kraftstoffstand.Genug
                 : Kraftstoffstand.Unbekannt;
 
+        // The range needs a ground speed of flight; rolling on the ground gives none.
         var strecke = reicht is TimeSpan dauer && s.GroundSpeedKnots >= 30
             ? Sprache.T("{0} NM", (dauer.TotalHours * s.GroundSpeedKnots).ToString("N0", Kultur))
             : string.Empty;
