@@ -33,9 +33,9 @@ public sealed class Ansichtenverwaltung
     /// fehlt die Angabe, bleiben die Ansichten, wie sie sind.</param>
     /// <param name="aktive">Die zuletzt gewählte Ansicht.</param>
     public Ansichtenverwaltung(
-        IEnumerable<Ansicht> gespeichert,
-        IEnumerable<Kachelart> bekannteKacheln,
-        string aktive,
+        IEnumerable<Ansicht>? gespeichert,
+        IEnumerable<Kachelart>? bekannteKacheln,
+        string? aktive,
         bool folgtFlugphase)
     {
         var liste = gespeichert is null ? null : gespeichert.ToList();
@@ -97,7 +97,7 @@ public sealed class Ansichtenverwaltung
     /// der Ansichten diese Phase genannt, ist das Ergebnis nichts.</summary>
     public Ansicht? FuerPhase(FlightPhase phase)
     {
-        if (phase == FlightPhase.None)
+        if (phase == FlightPhase.Unknown)
         {
             // Ohne Flugphase gehört keine Ansicht dazu.
             return null;

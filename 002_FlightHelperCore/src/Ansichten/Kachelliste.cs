@@ -66,62 +66,62 @@ public static class Kachelliste
         new(Kachelart.Grundwerte, Kachelbereich.Fliegen, "HÖHE, FAHRT, STEUERKURS",
             "Die Werte, auf die man ständig schaut: die Höhe als Rundinstrument, mit der "
             + "Steigrate als Band daneben und der Meterzahl im Gerät — dazu Fahrt in Knoten "
-            + "und km/h und der Steuerkurs.", 472, Modelle: true),
+            + "und km/h und der Steuerkurs.", 472),
         new(Kachelart.Windrose, Kachelbereich.Fliegen, "WIND UND TRIMMUNG",
             "Rundinstrument: woher der Wind bezogen auf deine Nase kommt, mit der Geschwindigkeit "
             + "als Zahl in der Mitte. Am Rand die drei Trimmachsen als Bänder — Quer oben, Seite "
-            + "unten, das Höhenruder senkrecht rechts.", 230, Modelle: true),
+            + "unten, das Höhenruder senkrecht rechts.", 230),
         new(Kachelart.Klappen, Kachelbereich.Fliegen, "KLAPPEN",
             "Senkrechte Skala mit genau so vielen Rasten, wie dieses Muster hat — „Stufe 2“ sagt "
-            + "wenig, solange man nicht weiß, wie viele es gibt.", 230, Modelle: true),
+            + "wenig, solange man nicht weiß, wie viele es gibt.", 230),
         new(Kachelart.Musterspeeds, Kachelbereich.Fliegen, "GESCHWINDIGKEITEN, SINKFLUG, GLEITWEITE",
             "Drei Zeilen: Abheben, Steigen, Anflug — die Zahlen des geladenen Flugzeugs statt der "
             + "Angabe „laut Handbuch“. Darunter, ab wo und mit welcher Rate gesunken werden muss, "
             + "um auf Platzrundenhöhe anzukommen. Und zuletzt, wie weit es bei stillem Triebwerk "
-            + "noch reicht und welcher Platz dann erreichbar wäre.", 472, Modelle: true),
+            + "noch reicht und welcher Platz dann erreichbar wäre.", 472),
 
         new(Kachelart.Triebwerk, Kachelbereich.Systeme, "TRIEBWERK",
             "Rundinstrument: Drehzahl mit grünem, gelbem und rotem Bogen — bei Turbine und Turboprop "
             + "stattdessen die Fanstufe N1. Am Verstellpropeller kommt im äußeren Kranz ein zweiter "
             + "Zeiger für den Ladedruck dazu — im Instrument kurz „MP“, im Cockpit steht „MAN PRESS“ "
             + "daran: Der Gashebel stellt damit die Leistung, der Propellerhebel die Drehzahl. Innen "
-            + "zeigt ein Ring die Stellung des Propellerhebels.", 230, Modelle: true),
+            + "zeigt ein Ring die Stellung des Propellerhebels.", 230),
         new(Kachelart.Kraftstoff, Kachelbereich.Systeme, "KRAFTSTOFF",
             "Tankuhr von E bis F, darunter der Verbrauch und wie lange und wie weit es damit noch "
-            + "reicht. Ohne Angabe des Simulators zur Tankgröße bleibt die Skala leer.", 230, Modelle: true),
+            + "reicht. Ohne Angabe des Simulators zur Tankgröße bleibt die Skala leer.", 230),
         new(Kachelart.Schalterfeld, Kachelbereich.Systeme, "SCHALTER UND LAMPEN",
             "Alles, was nur an oder aus ist, als Leuchtfelder wie im Cockpit: Batterie, Avionik, "
-            + "Lichter, Kraftstoffpumpe, Pitotheizung, Parkbremse und Fahrwerk. Dunkel heißt aus.", 472, Modelle: true),
+            + "Lichter, Kraftstoffpumpe, Pitotheizung, Parkbremse und Fahrwerk. Dunkel heißt aus.", 472),
         new(Kachelart.Autopilot, Kachelbereich.Systeme, "AUTOPILOT, GEWICHT, VEREISUNG",
             "Drei Zeilen: ob der Autopilot läuft und worauf er eingestellt ist, das Abfluggewicht "
-            + "gegen das Höchstgewicht und die Warnung vor Vereisung.", 472, Modelle: true),
+            + "gegen das Höchstgewicht und die Warnung vor Vereisung.", 472),
 
         new(Kachelart.Hoehenmesser, Kachelbereich.Cockpit, "HÖHENMESSER UND QNH",
             "Worauf der Höhenmesser steht, worauf er stehen sollte und wie weit die Anzeige "
-            + "danebenliegt — mit Knopf zum Setzen.", 472, Modelle: true),
+            + "danebenliegt — mit Knopf zum Setzen.", 472),
         new(Kachelart.Funkvorschlag, Kachelbereich.Cockpit, "FUNK — VORSCHLAG",
-            "Welche Station jetzt dran ist, mit Knopf zum Legen auf COM 1 Standby.", 472, Modelle: true),
+            "Welche Station jetzt dran ist, mit Knopf zum Legen auf COM 1 Standby.", 472),
         new(Kachelart.Com1, Kachelbereich.Cockpit, "FUNKGERÄTE",
             "COM 1, COM 2 und der Transponder untereinander wie im Instrumentenbrett — mit Knopf "
-            + "für den Standardcode 7000.", 472, Modelle: true),
+            + "für den Standardcode 7000.", 472),
         new(Kachelart.Funkspruch, Kachelbereich.Cockpit, "FUNKSPRUCH — SO SAGST DU ES",
-            "Der Wortlaut zum Vorlesen — der Simulator gibt nur nummerierte Menüpunkte aus.", 472, Modelle: true),
+            "Der Wortlaut zum Vorlesen — der Simulator gibt nur nummerierte Menüpunkte aus.", 472),
         new(Kachelart.Rufzeichen, Kachelbereich.Cockpit, "RUFZEICHEN (KENNZEICHEN)",
-            "Wie das eigene Flugzeug im Funk heißt, ausgeschrieben nach dem Buchstabieralphabet.", 472, Modelle: true),
+            "Wie das eigene Flugzeug im Funk heißt, ausgeschrieben nach dem Buchstabieralphabet.", 472),
 
         new(Kachelart.Uebersichtskarte, Kachelbereich.Navigation, "ÜBERSICHT",
-            "Karte der näheren Umgebung mit den Plätzen ringsum.", 220),
+            "Karte der näheren Umgebung mit den Plätzen ringsum.", 220, Ziehbar: false),
         new(Kachelart.Kurskarte, Kachelbereich.Navigation, "KURSKARTE",
-            "Kursrose mit Sollkurs, Peilung und Wind.", 220),
+            "Kursrose mit Sollkurs, Peilung und Wind.", 220, Ziehbar: false),
         new(Kachelart.Streckenkarte, Kachelbereich.Navigation, "FLUGROUTE",
-            "Die ganze Strecke aus dem Flugplan, dazu die Wegpunkte als Text.", 320),
+            "Die ganze Strecke aus dem Flugplan, dazu die Wegpunkte als Text.", 320, Ziehbar: false),
         new(Kachelart.Anflugkarte, Kachelbereich.Navigation, "LANDEANFLUG",
-            "Welche Piste, wie du sie anfliegst und welche Höhe wo stehen soll.", 320),
+            "Welche Piste, wie du sie anfliegst und welche Höhe wo stehen soll.", 320, Ziehbar: false),
         new(Kachelart.Landehilfe, Kachelbereich.Navigation, "LANDEHILFE (ILS)",
             "Die Frequenz für das Navigationsgerät, Anflugkurs und Gleitwinkel der gewählten Piste — "
-            + "das, was zählt, wenn du die Bahn nicht siehst.", 280, Navdaten: true),
+            + "das, was zählt, wenn du die Bahn nicht siehst.", 280, Ziehbar: false, Oben: true),
         new(Kachelart.Pisteninfo, Kachelbereich.Navigation, "PISTE — MASSE UND AUSSTATTUNG",
-            "Länge, Breite, Landerichtung, Platzrundenhöhe und Befeuerung der gewählten Piste.", 280, Navdaten: true),
+            "Länge, Breite, Landerichtung, Platzrundenhöhe und Befeuerung der gewählten Piste.", 280, Ziehbar: false, Oben: true),
     ];
 
     /// <summary>

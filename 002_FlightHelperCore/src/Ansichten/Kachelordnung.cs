@@ -17,7 +17,7 @@ public static class Kachelordnung
     /// Computed on every read, so each read builds a new list and passes every hint through T
     /// again. The entries follow the declaration order of Anordnung.
     /// </summary>
-    public static IReadOnlyList<(Anordnung Wert, string Name, string Hinweis)> Alle =>
+    public static IReadOnlyList<(Anordnung Anordnung, string Name, string Hinweis)> Alle =>
     [
         (Anordnung.Aufgabenbloecke, "Aufgabenblöcke",
             T("Nach Aufgabe geordnet: Fliegen, Triebwerk und Systeme, Einstellungen im Cockpit.")),

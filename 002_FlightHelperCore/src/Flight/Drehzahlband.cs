@@ -13,8 +13,6 @@ namespace FlightHelper.Core.Flight;
 /// </summary>
 public sealed record Drehzahlgrenzen(double GruenAb, double GelbAb, double RotAb);
 
-public enum Drehzahlbereich { Unbekannt, Unterhalb, Gruen, Gelb, Rot }
-
 public static class Drehzahlband
 {
     /// <summary>

@@ -94,19 +94,19 @@ public static class Sinkflugrechner
     /// <param name="s">das Momentbild des Luftfahrzeugs</param>
     /// <param name="platzhoeheFuss">die Hoehe des Zielplatzes in Fuss</param>
     /// <param name="entfernungNm">die restliche Strecke bis zum Ziel in Meilen</param>
-    public static Sinkflugplan Bestimmen(AircraftState s, double platzhoeheFuss, double entfernungNm)
+    public static Sinkflugplan? Bestimmen(AircraftState s, double platzhoeheFuss, double entfernungNm)
     {
         // Am Boden sinkt niemand.
         if (s.OnGround)
-            return null!;
+            return null;
 
         // So nah am Platz gibt es keinen Plan mehr.
         if (entfernungNm < MindestEntfernungNm)
-            return null!;
+            return null;
 
         // Zu langsam fuer einen Plan.
         if (s.GroundSpeedKnots < MindestFahrtKnoten)
-            return null!;
+            return null;
 
         double abzubauen = s.AltitudeIndicatedFeet - (platzhoeheFuss + PlatzrundeFuss);
         if (abzubauen <= ToleranzFuss)

@@ -101,7 +101,7 @@ public static class Triebwerksbildrechner
     private static Triebwerksbild Kolbenmotor(AircraftState s, double? propeller,
         double? letzterLadedruck)
     {
-        Drehzahlgrenzen grenzen = Drehzahlband.Grenzen(s.Title, s.MaxEngineRpm);
+        Drehzahlgrenzen? grenzen = Drehzahlband.Grenzen(s.Title, s.MaxEngineRpm);
         Drehzahlbereich bereich = s.EngineRunning
             ? Drehzahlband.Bestimmen(s.EngineRpm, grenzen)
             : Drehzahlbereich.Unbekannt;

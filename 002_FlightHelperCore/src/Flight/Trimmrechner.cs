@@ -157,7 +157,7 @@ public static class Vereisungspruefung
 
         if (kalt && feucht)
         {
-            var quelle = s.InCloud ? Sprache.T("in Wolke") : Sprache.T("");
+            var quelle = s.InCloud ? Sprache.T("in Wolke") : Sprache.T("im Niederschlag");
             return new Befund(Stufe.Achtung,
                 Sprache.T("Vereisungsgefahr · {0} {1}", wert, quelle),
                 Sprache.T("Feuchtigkeit und Temperatur um den Gefrierpunkt — die Mischung, aus der Eis wird. "

@@ -1,38 +1,8 @@
 /*
- * Defines where a checklist came from and the flight phases that checklists cover. An extension
- * method turns each phase into a name in the user's language.
+ * Turns each flight phase into a name in the user's language (ChecklistOrigin and FlightPhase
+ * have their own files).
  */
 namespace FlightHelper.Core.Model;
-
-/// <summary>
-/// Woher eine <see cref="Checklist"/> stammt.
-/// </summary>
-public enum ChecklistOrigin
-{
-    /// <summary>Aus einer Datei geladen.</summary>
-    FromFile,
-
-    /// <summary>Generisch konstruierte Checkliste – kein passender Eintrag gefunden.</summary>
-    Generated,
-}
-
-/// <summary>
-/// Flugphasen für Checklisten.
-/// </summary>
-public enum FlightPhase
-{
-    Preflight,
-    AfterStart,
-    Taxi,
-    Takeoff,
-    Climb,
-    Cruise,
-    Descent,
-    Approach,
-    Landing,
-    Shutdown,
-    Unknown,
-}
 
 public static class FlightPhaseNames
 {

@@ -5,11 +5,6 @@
 namespace FlightHelper.Core.Model;
 
 /// <summary>
-/// Ein Eintrag der Flugplan-Sequenz: ein Wegpunkt oder eine Prozedur.
-/// </summary>
-public enum RouteWaypointKind { Waypoint, Sid, Star, Arrival, Approach }
-
-/// <summary>
 /// Ein Datensatz der Flugplan-Sequenz. Die Geo-Koordinaten sind optional.
 /// </summary>
 public sealed record RouteWaypoint(

@@ -18,8 +18,8 @@ public sealed record RunwayInfo(
     public string PrimaryIlsRegion { get; init; } = string.Empty;
     public string SecondaryIlsIcao { get; init; } = string.Empty;
     public string SecondaryIlsRegion { get; init; } = string.Empty;
-    public Landehilfe PrimaryIls { get; init; }
-    public Landehilfe SecondaryIls { get; init; }
+    public Landehilfe? PrimaryIls { get; init; }
+    public Landehilfe? SecondaryIls { get; init; }
 
     public double PatternAltitudeFeet { get; init; }
     public int EdgeLights { get; init; }
@@ -34,7 +34,7 @@ public sealed record RunwayInfo(
 
     public string NameOf(bool primaer) => primaer ? PrimaryName : SecondaryName;
     public double HeadingOf(bool primaer) => primaer ? HeadingTrue : OppositeHeadingTrue;
-    public Landehilfe IlsOf(bool primaer) => primaer ? PrimaryIls : SecondaryIls;
+    public Landehilfe? IlsOf(bool primaer) => primaer ? PrimaryIls : SecondaryIls;
     public string IlsIcaoOf(bool primaer) => primaer ? PrimaryIlsIcao : SecondaryIlsIcao;
 
     // Whether this end may be chosen: not closed, and allowed to land on.

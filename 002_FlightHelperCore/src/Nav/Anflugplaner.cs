@@ -68,7 +68,7 @@ public static class Anflugplaner
             .First();
     }
 
-    public static Anflugplan Bestimmen(AirportInfo platz, IReadOnlyList<RunwayInfo> pisten, AircraftState s, (RunwayInfo Piste, bool Kopf)? pistenwahl = null)
+    public static Anflugplan? Bestimmen(AirportInfo platz, IReadOnlyList<RunwayInfo> pisten, AircraftState s, (RunwayInfo Piste, bool Kopf)? pistenwahl = null)
     {
         (RunwayInfo Piste, bool Kopf)? wahl = pistenwahl ?? BestePiste(pisten, s.WindDirectionDegrees, s.WindSpeedKnots);
         // A choice passed in by the caller skips BestePiste; with no choice and no runway there is

@@ -27,7 +27,7 @@ public static class Funksprueche
         return station switch
         {
             // Bodenfunk: nach der Landung das Verlassen der Piste melden, sonst Rollen zum Start erbitten.
-            FrequencyKind.Ground when phase is FlightPhase.Landing or FlightPhase.TaxiIn =>
+            FrequencyKind.Ground when phase is FlightPhase.Landing =>
                 new Funkspruchvorschlag(
                     Sprache.T("{0} Ground, {1}, Piste verlassen, erbitte Rollen zum Abstellplatz.", platz, kennzeichen),
                     Sprache.T("Erst melden, wenn du die Piste vollständig verlassen hast.")),
