@@ -30,6 +30,46 @@ public static class Kachelordnung
     ];
 
     /// <summary>
+    /// Die Gruppen einer Anordnung aus den sichtbaren Kacheln. Die Navigation bleibt draußen, sie
+    /// steht mit Karten und Landeblock gesondert; jede andere sichtbare Kachel steht in genau einer
+    /// Gruppe, leere Gruppen entfallen. Das Instrumentenbrett reiht wie im Cockpit: erst die Kacheln
+    /// aus Instrumente, Systeme und Funk in deren Folge, dann die übrigen des Bereichs.
+    /// </summary>
+    public static IReadOnlyList<Kachelgruppe> Gruppen(Anordnung anordnung, List<Kachelart> sichtbar)
+    {
+        List<Kachelart> kacheln = [.. sichtbar.Where(k => Bereich(k) != Kachelbereich.Navigation)];
+        Kachelgruppe Reihe(string titel, Kachelart[] folge, Kachelbereich bereich)
+            => Gruppe(titel, folge.Union(kacheln), k => kacheln.Contains(k) && Bereich(k) == bereich);
+
+        Kachelgruppe[] gruppen = anordnung switch
+        {
+            Anordnung.Instrumentenbrett =>
+            [
+                Reihe(T("INSTRUMENTE"), Instrumente, Kachelbereich.Fliegen),
+                Reihe(T("SYSTEME"), Systeme, Kachelbereich.Systeme),
+                Reihe(T("FUNKSTAPEL"), Funk, Kachelbereich.Cockpit),
+            ],
+            Anordnung.Lesezonen =>
+            [
+                Gruppe(T("WAS JETZT GILT"), kacheln, k => !Nachschlagen.Contains(k)),
+                Gruppe(T("ZUM NACHSCHLAGEN"), kacheln, Nachschlagen.Contains),
+            ],
+            Anordnung.AblesenBedienen =>
+            [
+                Gruppe(T("ABLESEN"), kacheln, k => !Bedienen.Contains(k), Kachelinfo.Spalte2),
+                Gruppe(T("BEDIENEN"), kacheln, Bedienen.Contains, Kachelinfo.Spalte2),
+            ],
+            _ =>
+            [
+                Gruppe(T("FLIEGEN"), kacheln, k => Bereich(k) == Kachelbereich.Fliegen),
+                Gruppe(T("TRIEBWERK UND SYSTEME"), kacheln, k => Bereich(k) == Kachelbereich.Systeme),
+                Gruppe(T("EINSTELLUNGEN IM COCKPIT"), kacheln, k => Bereich(k) == Kachelbereich.Cockpit),
+            ],
+        };
+        return [.. gruppen.Where(g => g.Kacheln.Count > 0)];
+    }
+
+    /// <summary>
     /// Keeps the order of kacheln and drops the kinds the predicate rejects; a breite of 0 means
     /// the group takes the remaining width. Example: Systeme filtered by Bereich(k) ==
     /// Kachelbereich.Systeme keeps all four kinds, since each is catalogued in that area.
