@@ -130,7 +130,7 @@ public sealed class SimConnectConnection : ISimConnection
             {
                 LastError = ex.Message;
                 CloseSim();
-                SetStatus(SimConnectionStatus.Error);
+                SetStatus(SimConnectionStatus.Failed);
                 if (token.WaitHandle.WaitOne(RetryDelay)) break;
                 SetStatus(SimConnectionStatus.Connecting);
             }
@@ -201,7 +201,7 @@ public sealed class SimConnectConnection : ISimConnection
         catch (Exception ex)
         {
             LastError = ex.Message;
-            SetStatus(SimConnectionStatus.Error);
+            SetStatus(SimConnectionStatus.Failed);
             return false;
         }
     }
@@ -401,7 +401,7 @@ public sealed class SimConnectConnection : ISimConnection
             : Landekurs.Wahr(ils.Localizer, pistenrichtungWahr, ils.MagVar);
         var systemart = ils.LandingSystemCategory is >= 0 and <= 9
             ? (Landesystemart)ils.LandingSystemCategory
-            : Landesystemart.Unbekannt;
+            : Landesystemart.Keins;
         return new Landehilfe(
             kennung, Sauber(ils.Name), frequenzMhz,
             landekursWahr, Landekurs.Missweisend(landekursWahr, ils.MagVar),

@@ -1,0 +1,8 @@
+using System.Runtime.InteropServices;
+
+namespace FlightHelper.Sim;
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+struct KartenwerteBlock
+{
+    public double Missweisung;
+}
