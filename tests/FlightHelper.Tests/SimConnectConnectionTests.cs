@@ -123,7 +123,7 @@ public sealed class SimConnectConnectionTests : IDisposable
             IsTrueReferenced = 1, Localizer = 264, Name = "BASEL ILS 26",
         }, 1001);
         Warte(() => details.Count == 2);
-        var ils = details.Last().Runways[1].SecondaryIls;
+        var ils = details.Last().Runways[1].SecondaryIls!;
         Assert.Equal(("IBLM", 110.3, 264.0, true, Landesystemart.Cat1), (ils.Kennung, ils.Megahertz, ils.LandekursWahr, ils.HatGleitweg, ils.Art));
     }
 

@@ -44,7 +44,7 @@ public class SimulatedConnectionTests
         demo.RequestAirportDetail("LFSB", "LF");
         Assert.Contains(plaetze!, p => p.Ident == "LFSB");
         Assert.Equal(["15 / 33", "08 / 26"], detail!.Runways.Select(r => r.Name));
-        Assert.Equal(["ILFS", "IBLM"], new[] { detail.Runways[0].PrimaryIls.Kennung, detail.Runways[1].SecondaryIls.Kennung });
+        Assert.Equal(["ILFS", "IBLM"], new[] { detail.Runways[0].PrimaryIls!.Kennung, detail.Runways[1].SecondaryIls!.Kennung });
         Assert.Equal([FrequencyKind.Atis, FrequencyKind.Tower, FrequencyKind.Ground], detail.Frequencies.Select(f => f.Kind));
 
         demo.SetAltimeter(1200);
