@@ -14,7 +14,7 @@ public interface ISimConnection : IDisposable
 {
     SimConnectionStatus Status { get; }
     string? LastError { get; }
-    AircraftState CurrentState { get; }
+    AircraftState? CurrentState { get; }
 
     event EventHandler<SimConnectionStatus>? StatusChanged;
     event EventHandler<AircraftState>? StateChanged;
