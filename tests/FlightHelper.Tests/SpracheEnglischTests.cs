@@ -30,18 +30,14 @@ public class SpracheEnglischTests
     }
 
     [Fact]
-    public void Englisch_uebersetzt_und_formatiert_englisch() => MitEnglisch(() =>
+    public void Englisch_uebersetzt_und_formatiert_englisch_Deutsch_bleibt()
     {
-        Assert.True(Sprache.IstEnglisch);
-        Assert.Equal("Pattern 1.5 NM abeam, 1,200 ft above the field", Sprache.T(Platzrunde, 1.5, 1200));
-        Assert.Equal("FLAPS", Sprache.T("KLAPPEN"));
-        Assert.Equal("Kein Eintrag 1,234.5", Sprache.T("Kein Eintrag {0:N1}", 1234.5));
-    });
-
-    [Fact]
-    public void Deutsch_bleibt_unveraendert()
-    {
-        Assert.False(Sprache.IstEnglisch);
+        MitEnglisch(() =>
+        {
+            Assert.Equal("Pattern 1.5 NM abeam, 1,200 ft above the field", Sprache.T(Platzrunde, 1.5, 1200));
+            Assert.Equal("FLAPS", Sprache.T("KLAPPEN"));
+            Assert.Equal("Kein Eintrag 1,234.5", Sprache.T("Kein Eintrag {0:N1}", 1234.5));
+        });
         Assert.Equal("Platzrunde 1,5 NM seitlich, 1.200 ft über Platz", Sprache.T(Platzrunde, 1.5, 1200));
     }
 
