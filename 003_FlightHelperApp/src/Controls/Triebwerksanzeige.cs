@@ -72,6 +72,58 @@ public sealed class Triebwerksanzeige : FrameworkElement
     /// </summary>
     private static CultureInfo De => Sprache.Kultur;
 
+    /// <summary>
+    /// Das Gehäuse mit der Skala, am Verstellpropeller dazu der Ladedruckkranz, innen der
+    /// Propellerring, der Zeiger, die Zahl im Ablesefenster und unten die Fußzeile.
+    /// </summary>
+    protected override void OnRender(DrawingContext dc)
+    {
+        double breite = ActualWidth;
+        double hoehe = ActualHeight;
+        if (breite <= 0 || hoehe <= 0)
+        {
+            return;
+        }
+
+        Instrumentenstil stil = new Instrumentenstil(this);
+        dc.DrawRectangle(stil.Kachel, null, new Rect(0, 0, breite, hoehe));
+        Triebwerksbild? bild = Bild;
+        if (bild == null)
+        {
+            return;
+        }
+        // The bottom 18 px hold the footer; the ground-speed row, when set, takes 40 px above it.
+        double unten = 18 + (Geschwindigkeit.Length > 0 || GeschwindigkeitKmh.Length > 0 ? 40 : 0);
+        double aussen = Math.Max(22, Math.Min(breite, hoehe - unten) / 2 - 4);
+        Point mitte = new Point(breite / 2, aussen + 4);
+        double radius = stil.Geraet(dc, mitte, aussen);
+        // Only a variable-pitch propeller reports a lever position; then the outer 16% of the dial
+        // belong to the manifold-pressure ring and the RPM scale moves inside it.
+        double skalenradius = radius;
+        if (bild.PropellerProzent != null)
+        {
+            Ladedruckkranz(dc, stil, mitte, radius, bild);
+            skalenradius = radius * 0.84 - 2;
+        }
+        Propellerring(dc, stil, mitte, skalenradius, bild.PropellerProzent);
+        if (bild.Skala != Triebwerksskala.Keine)
+        {
+            Skala(dc, stil, mitte, skalenradius, bild);
+            Brush farbe = !bild.Laeuft ? stil.Leise
+                : bild.Bereich == Drehzahlbereich.Rot ? stil.Gefahr
+                : bild.Bereich == Drehzahlbereich.Gelb ? stil.Achtung
+                : stil.Schrift;
+            stil.Zeiger(dc, mitte, skalenradius, Winkel(bild, bild.Wert), farbe);
+        }
+        // The reading sits in the open bottom of the sweep, below the propeller ring.
+        string ablesung = bild.Einheit.Length > 0 ? bild.Werttext + " " + bild.Einheit : bild.Werttext;
+        stil.Ablesefenster(dc, ablesung, bild.Laeuft ? stil.Schrift : stil.Leise,
+            new Point(mitte.X, mitte.Y + radius * 0.66), radius * 0.9, radius * 0.2);
+        Geschwindigkeitszeile(dc, stil, breite, hoehe);
+        Instrumentenstil.EingepasstSchreiben(dc, bild.Fusszeile,
+            bild.Bereich == Drehzahlbereich.Rot ? stil.Gefahr : stil.Leise, 11, breite, hoehe - 2);
+    }
+
     /// <summary>Beide Geschwindigkeiten unten links und rechts von der Armatur.</summary>
     private void Geschwindigkeitszeile(DrawingContext dc, Instrumentenstil stil, double breite, double hoehe)
     {
@@ -119,7 +171,7 @@ public sealed class Triebwerksanzeige : FrameworkElement
         }
         // Hundreds-of-RPM scales tick every 250 and label every 500; all others tick every 10 and
         // label every 20.
-        double schritt = bild.Skala == Triebwerksskala.HunderterUpm ? 250 : 10;
+        double schritt = bild.Skala == Triebwerksskala.Drehzahl ? 250 : 10;
         double hauptschritt = schritt * 2;
         for (double wert = 0; wert <= bild.Skalenende + 0.010; wert += schritt)
         {
@@ -131,7 +183,7 @@ public sealed class Triebwerksanzeige : FrameworkElement
             if (hauptmarke && radius >= 34)
             {
                 // In hundreds mode the label is divided by 100, so the 2500 mark reads 25.
-                string ziffer = bild.Skala == Triebwerksskala.HunderterUpm ? (wert / 100).ToString("N0", De) : wert.ToString("N0", De);
+                string ziffer = bild.Skala == Triebwerksskala.Drehzahl ? (wert / 100).ToString("N0", De) : wert.ToString("N0", De);
                 Point lage = Instrumentenstil.AufDemRing(mitte, radius * 0.72, winkel);
                 Instrumentenstil.Schreiben(dc, ziffer, stil.Schrift, Math.Max(8, radius * 0.15), lage.X, lage.Y, true, true);
             }
