@@ -17,6 +17,9 @@ public partial class App : Application
     /// <summary>Wahr, wenn die Anwendung mit <c>--demo</c> gestartet wurde.</summary>
     public static bool StartInDemoMode { get; private set; }
 
+    /// <summary>Wahr, wenn das Programm beim Beenden gleich wieder starten soll (nach dem Sprachwechsel).</summary>
+    public static bool NeuStarten { get; set; }
+
     protected override void OnStartup(StartupEventArgs e)
     {
         StartInDemoMode = e.Args.Any(a => a.Equals("--demo", StringComparison.OrdinalIgnoreCase));
@@ -38,6 +41,13 @@ public partial class App : Application
     protected override void OnExit(ExitEventArgs e)
     {
         SettingsStore.Save(Settings);
+        if (NeuStarten && Environment.ProcessPath is { } programm)
+        {
+            // Same arguments again, so a demo session restarts as a demo session.
+            var start = new System.Diagnostics.ProcessStartInfo(programm);
+            foreach (var argument in Environment.GetCommandLineArgs().Skip(1)) start.ArgumentList.Add(argument);
+            System.Diagnostics.Process.Start(start);
+        }
         base.OnExit(e);
     }
 }

@@ -153,9 +153,9 @@ public sealed class AnflugkarteView : FrameworkElement
     {
         foreach (Anflugbein bein in plan.Beine)
         {
-            Brush farbe = bein.Art == Beinart.Warteschleife ? warn : akzent;
+            Brush farbe = bein.Art == Beinart.Schleife ? warn : akzent;
             var pen = new Pen(farbe, bein.Vorbereitung ? 2 : 2.5) { DashStyle = bein.Vorbereitung ? new DashStyle(new double[] { 3, 3 }, 0) : DashStyles.Solid };
-            if (bein.Art == Beinart.Warteschleife)
+            if (bein.Art == Beinart.Schleife)
             {
                 Point mitte = aufSchirm(bein.Von);
                 dc.DrawEllipse(null, pen, mitte, 0.25 * proNm, 0.25 * proNm);

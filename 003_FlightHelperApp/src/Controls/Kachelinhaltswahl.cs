@@ -38,17 +38,17 @@ public sealed class Kachelinhaltswahl : DataTemplateSelector
 			return Standard;
 		return kachel.Art switch
 		{
-			Kachelart.Anflugwerkzeug => Anflug,
+			Kachelart.Anflugkarte => Anflug,
 			Kachelart.Windrose => Windrose,
 			Kachelart.Triebwerk => Triebwerk,
 			Kachelart.Kraftstoff => Kraftstoff,
-			Kachelart.Schalterfelder => Schalterfeld,
+			Kachelart.Schalterfeld => Schalterfeld,
 			Kachelart.Klappen => Klappen,
-			Kachelart.Funk => Funk,
+			Kachelart.Com1 => Funk,
 			Kachelart.Hoehenmesser => Hoehenmesser,
-			Kachelart.Systempanel => System,
-			Kachelart.VSpeeds => Speeds,
-			Kachelart.Basisfluege => Grundwerte,
+			Kachelart.Autopilot => System,
+			Kachelart.Musterspeeds => Speeds,
+			Kachelart.Grundwerte => Grundwerte,
 			_ => Standard,
 		};
 	}

@@ -43,7 +43,7 @@ public sealed class Kraftstoffanzeige : FrameworkElement
 		double radius = stil.Geraet(dc, mitte, anzeige);
 		Brush zeiger = bild.Stand switch
 		{
-			Kraftstoffstand.Niedrig => stil.Achtung,
+			Kraftstoffstand.Knapp => stil.Achtung,
 			Kraftstoffstand.Reserve => stil.Gefahr,
 			_ => stil.Schrift,
 		};

@@ -55,8 +55,8 @@ public sealed class Schaltertafel : FrameworkElement
     {
         var farbe = lampe.Farbe switch
         {
-            Lampenfarbe.Gefahr => stil.Grenze,
-            Lampenfarbe.Hinweis => stil.Achtung,
+            Lampenfarbe.Gruen => stil.Grenze,
+            Lampenfarbe.Bernstein => stil.Achtung,
             _ => stil.Leise,
         };
 

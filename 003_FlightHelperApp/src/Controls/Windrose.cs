@@ -78,7 +78,7 @@ public sealed class Windrose : FrameworkElement
         Instrumentenstil.Schreiben(dc, "kt", stil.Leise, Math.Max(8, r * 0.14), mitte.X, fenster.Bottom + r * 0.10, true, true);
         // Richtung links oben, Temperatur rechts oben
         double kopfgrad = Math.Max(9, r * 0.22);
-        Instrumentenstil.Schreiben(dc, wind.Richtungstext, stil.Leise, kopfgrad, 2, 0, horizontal: false, vertikal: false, linksbuendig: true);
+        Instrumentenstil.Schreiben(dc, wind.Richtungstext, stil.Leise, kopfgrad, 2, 0);
         // Temperature is drawn right-aligned only when the string is not empty.
         if (Temperatur.Length > 0)
         {

@@ -11,6 +11,7 @@ using FlightHelper.Core.Speech;
 using FlightHelper.Core.Sprachen;
 using Windows.Media.SpeechSynthesis;
 using sapi = System.Speech.Synthesis;
+using System.IO;
 using System.Media;
 
 namespace FlightHelper.App.Remote;

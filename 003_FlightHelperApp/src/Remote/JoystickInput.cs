@@ -67,7 +67,7 @@ public sealed class JoystickInput : IDisposable
             Melden(geraet, $"Knopf {nummer}");
 
         var hut = Joystickauswertung.Hut(info.dwPOV);
-        if (hut != Hutrichtung.Neutral && hut != zustand.Hut)
+        if (hut != Hutrichtung.Keine && hut != zustand.Hut)
             Melden(geraet, Joystickauswertung.Klartext(hut));
 
         zustand.Knoepfe = info.dwButtons;

@@ -3,7 +3,6 @@
  * to map views, radio and altimeter settings and overlay switches; VoiceKind chooses among three
  * speech engines.
  */
-using FlightHelper.Core.Vorleser;
 
 namespace FlightHelper.App.Remote;
 

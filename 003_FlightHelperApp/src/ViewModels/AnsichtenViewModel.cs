@@ -93,8 +93,8 @@ public sealed class AnsichtenViewModel : ObservableObject
 
     public string AnordnungName
     {
-        get => Kachelordnung.Alle.First(a => a.Anordnung == Anordnung).Name;
-        set { var gefunden = Kachelordnung.Alle.FirstOrDefault(a => a.Name == value); if (gefunden.Name != null) Anordnung = gefunden.Anordnung; }
+        get => Kachelordnung.Alle.First(a => a.Wert == Anordnung).Name;
+        set { var gefunden = Kachelordnung.Alle.FirstOrDefault(a => a.Name == value); if (gefunden.Name != null) Anordnung = gefunden.Wert; }
     }
 
     /// <summary>Die Landekarten-Kachel im Landeblock (siehe Kachelliste.Landeblock).</summary>
@@ -340,7 +340,7 @@ public sealed class AnsichtenViewModel : ObservableObject
         {
             if (!Aktive.ZeigtAn(art)) continue;
             var kachel = new KachelViewModel(art, _haupt, this);
-            if (art == Kachelart.Landekarte) Landekarte.Add(kachel); else Landewerte.Add(kachel);
+            if (art == Kachelart.Anflugkarte) Landekarte.Add(kachel); else Landewerte.Add(kachel);
         }
     }
 

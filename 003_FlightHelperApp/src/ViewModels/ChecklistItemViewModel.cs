@@ -63,14 +63,14 @@ public sealed class ChecklistItemViewModel : ObservableObject
     /// <summary>
     /// Ob der Eintrag erledigt ist, von Hand oder durch die Prüfung.
     /// </summary>
-    public bool IsDone => _manuallyChecked || _autoState == AutoCheckResult.Passed;
+    public bool IsDone => _manuallyChecked || _autoState == AutoCheckResult.Satisfied;
 
     /// <summary>
     /// Ob die Prüfung den Eintrag bestanden hat.
     /// </summary>
-    public bool IsAutoChecked => _autoState == AutoCheckResult.Passed;
+    public bool IsAutoChecked => _autoState == AutoCheckResult.Satisfied;
 
-    public bool IsOpenAndCheckable => _autoState == AutoCheckResult.Open && !_manuallyChecked;
+    public bool IsOpenAndCheckable => _autoState == AutoCheckResult.NotSatisfied && !_manuallyChecked;
 
     /// <summary>Die Auswertung mit den aktuellen Flugdaten bilden.</summary>
     public void Refresh(AircraftState state, Musterspeeds speeds = null)

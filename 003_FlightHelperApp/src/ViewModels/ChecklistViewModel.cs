@@ -152,7 +152,7 @@ public sealed class ChecklistViewModel : ObservableObject
 
     /// <summary>Das Flugzeug wurde gewechselt - seine Liste wird aufgeschlagen.</summary>
     public void OnAircraftChanged(string simTitle)
-        => OnAircraftChanged(simTitle, Flugzeugart.Flugzeug);
+        => OnAircraftChanged(simTitle, Flugzeugart.Kolben);
 
     /// <summary>Seit der Art muss ein Segler nicht mehr auf der Liste eines Hubschraubers landen.</summary>
     public void OnAircraftChanged(string simTitle, Flugzeugart art)

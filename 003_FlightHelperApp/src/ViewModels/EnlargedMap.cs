@@ -2,10 +2,8 @@
  * EnlargedMap says which map, if any, is shown enlarged: none, overview, course or route.
  */
 using FlightHelper.Core.Nav;
-using FlightHelper.Core.Notams;
 using FlightHelper.Core.Sim;
 using FlightHelper.Core.Sprachen;
-using FlightHelper.Core.Vorleser;
 using FlightHelper.Sim;
 
 namespace FlightHelper.App.ViewModels;

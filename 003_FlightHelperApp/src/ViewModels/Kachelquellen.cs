@@ -41,48 +41,48 @@ public static class Kachelquellen
         new Dictionary<Kachelart, Kachelquelle>
         {
             // Kacheln, die ihren Inhalt selbst zeichnen, haben keine Zahl.
-            [Kachelart.Windanzeige] = new(_ => string.Empty),
-            [Kachelart.Funkanzeige] = new(_ => string.Empty),
-            [Kachelart.Landeanzeige] = new(_ => string.Empty),
-            [Kachelart.Pistenanzeige] = new(_ => string.Empty),
-            [Kachelart.Landekarte] = new(_ => string.Empty),
+            [Kachelart.Windrose] = new(_ => string.Empty),
+            [Kachelart.Klappen] = new(_ => string.Empty),
+            [Kachelart.Kraftstoff] = new(_ => string.Empty),
+            [Kachelart.Schalterfeld] = new(_ => string.Empty),
+            [Kachelart.Anflugkarte] = new(_ => string.Empty),
 
-            [Kachelart.Fluggeschwindigkeitsanzeige] = new(
+            [Kachelart.Grundwerte] = new(
                 _ => string.Empty),
-            [Kachelart.Wendezeigeranzeige] = new(
+            [Kachelart.Autopilot] = new(
                 _ => string.Empty),
-            [Kachelart.Rauhensarg] = new(
+            [Kachelart.Musterspeeds] = new(
                 _ => string.Empty),
 
-            [Kachelart.Hoehenmesseranzeige] = new(
+            [Kachelart.Hoehenmesser] = new(
                 v => v.AltimeterSet,
                 v => v.AltimeterNote),
 
             // Der Klick legt die gemeldete Frequenz auf COM 1 Standby.
-            [Kachelart.Funkkontrolleranzeige] = new(
+            [Kachelart.Funkvorschlag] = new(
                 v => v.RadioAdvice,
                 v => v.RadioAdviceNote,
                 Befehl: v => v.FunkSetzenCommand,
                 BefehlText: "Auf Standby",
                 BefehlTipp: "Frequenz auf COM 1 Standby legen (Strg + Alt + Umschalt + F)"),
 
-            [Kachelart.Gerateanzeige] = new(
+            [Kachelart.Com1] = new(
                 v => v.Com1,
                 v => v.Com1Note),
 
-            [Kachelart.Geraetemeldungsanzeige] = new(
+            [Kachelart.Funkspruch] = new(
                 v => v.Funkspruch,
                 v => v.FunkspruchHinweis,
                 Umbruch: true),
 
-            [Kachelart.Rufzeichenanzeige] = new(
+            [Kachelart.Rufzeichen] = new(
                 v => v.Callsign,
                 v => v.CallsignNote),
 
-            [Kachelart.Triebwerkanzeige] = new(_ => string.Empty),
+            [Kachelart.Triebwerk] = new(_ => string.Empty),
 
             // Der Klick legt die Frequenz auf NAV 1 Standby.
-            [Kachelart.Navigatoranzeige] = new(
+            [Kachelart.Landehilfe] = new(
                 v => v.Landehilfe,
                 v => v.LandehilfeNote,
                 Befehl: v => v.NavSetzenCommand,
@@ -90,7 +90,7 @@ public static class Kachelquellen
                 BefehlTipp: "Frequenz auf NAV 1 Standby legen — aktiv schalten machst du am Gerät",
                 Klein: true),
 
-            [Kachelart.Pistenkachel] = new(
+            [Kachelart.Pisteninfo] = new(
                 v => v.Pisteninfo,
                 v => v.PisteninfoNote,
                 Klein: true)

@@ -13,7 +13,7 @@ public partial class Farbwahlfenster : Window
     {
         InitializeComponent();
         Wofuer.Text = wofuer;
-        Waehler.Setzen(startfarbe, mitUebernehmen: true);
+        Waehler.Setzen(startfarbe, alsBisher: true);
     }
 
     public string Hex => Waehler.Hex;

@@ -6,13 +6,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using FlightHelper.App.Audio;
 using FlightHelper.App.Controls;
 using FlightHelper.App.ViewModels;
-using FlightHelper.Core.Checklisten;
 using FlightHelper.Core.Flight;
 using FlightHelper.Core.Nav;
-using FlightHelper.Core.Received;
 using FlightHelper.Core.Sprachen;
 using Colors = System.Windows.Media.Colors;
 using FontFamily = System.Windows.Media.FontFamily;

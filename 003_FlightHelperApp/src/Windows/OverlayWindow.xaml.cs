@@ -8,23 +8,6 @@ using FlightHelper.App.Settings;
 
 namespace FlightHelper.App.Windows;
 
-/// <summary>Welches Stück Cockpit-Anzeige ein Overlay-Fenster zeigt.</summary>
-public enum OverlayArt
-{
-    Checkliste,
-    Funkspruch,
-    FunkUndQnh,
-    Streifen,
-    Geschwindigkeiten,
-    Sinkflug,
-    Anflugkarte,
-    Landehilfe,
-    Windrose,
-    Triebwerk,
-    Kraftstoff,
-    Schalterfeld
-}
-
 /// <summary>
 /// Ein kleines rahmenloses Fenster, das genau eine Cockpit-Anzeige (<see cref="OverlayArt"/>)
 /// zeigt. Wird vom <see cref="OverlayManager"/> gebaut, der auch entscheidet, ob es

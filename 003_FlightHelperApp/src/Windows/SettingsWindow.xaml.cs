@@ -196,7 +196,11 @@ public partial class SettingsWindow : Window
         {
             KuerzelLernenBeenden();
             KuerzelStatus.Text = Sprache.T("Abgebrochen — es wurde nichts geändert.");
-            if (bisher == command) return;
+            if (bisher == command)
+            {
+                FuelleKuerzel();
+                return;
+            }
         }
 
         _lerntKuerzel = command;
@@ -357,8 +361,8 @@ public partial class SettingsWindow : Window
     private static string Bereichsname(Kachelbereich bereich) => bereich switch
     {
         Kachelbereich.Fliegen => Sprache.T("FLIEGEN"),
-        Kachelbereich.Anzeige => Sprache.T("TRIEBWERK UND SYSTEME"),
-        Kachelbereich.Einstellungen => Sprache.T("EINSTELLUNGEN IM COCKPIT"),
+        Kachelbereich.Systeme => Sprache.T("TRIEBWERK UND SYSTEME"),
+        Kachelbereich.Cockpit => Sprache.T("EINSTELLUNGEN IM COCKPIT"),
         _ => "NAVIGATION",
     };
 
@@ -709,7 +713,7 @@ public partial class SettingsWindow : Window
         var ergebnis = lizenz.Import(dialog.FileName);
         ZeigeLizenz();
 
-        if (ergebnis == LicenseResult.Licensed)
+        if (ergebnis == LicenseResult.Valid)
             MessageBox.Show(this, Sprache.T("Lizenz übernommen. Beim nächsten Start verbindet sich der Helfer mit dem Simulator."), Sprache.T("Lizenz"),
                 MessageBoxButton.OK, MessageBoxImage.Information);
         else
