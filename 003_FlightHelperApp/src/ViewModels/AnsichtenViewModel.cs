@@ -93,8 +93,8 @@ public sealed class AnsichtenViewModel : ObservableObject
 
     public string AnordnungName
     {
-        get => Kachelordnung.Alle.First(a => a.Wert == Anordnung).Name;
-        set { var gefunden = Kachelordnung.Alle.FirstOrDefault(a => a.Name == value); if (gefunden.Name != null) Anordnung = gefunden.Wert; }
+        get => Kachelordnung.Alle.First(a => a.Anordnung == Anordnung).Name;
+        set { var gefunden = Kachelordnung.Alle.FirstOrDefault(a => a.Name == value); if (gefunden.Name != null) Anordnung = gefunden.Anordnung; }
     }
 
     /// <summary>Die Landekarten-Kachel im Landeblock (siehe Kachelliste.Landeblock).</summary>
