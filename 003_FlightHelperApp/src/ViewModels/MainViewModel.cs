@@ -34,6 +34,7 @@ public sealed class MainViewModel : ObservableObject, IDisposable
     private string _titel = string.Empty;
     private RadioSuggestion? _vorschlag;
     private double? _navFrequenz;
+    private bool _plaetzeFaellig;
     private bool _beendet;
 
     public MainViewModel(bool demo)
@@ -65,12 +66,9 @@ public sealed class MainViewModel : ObservableObject, IDisposable
         NavSetzenCommand = new RelayCommand(NavSetzen);
 
         _verbindung.StateChanged += (_, s) => AufUi(() => ZustandUebernehmen(s));
-        _verbindung.StatusChanged += (_, status) => AufUi(() =>
-        {
-            // The airport list is asked for once the link stands; later AirportsViewModel asks
-            // again itself after 25 NM of travel.
-            if (status == SimConnectionStatus.Connected) Airports.Refresh();
-        });
+        // Once the link stands, the airport list is asked for with the first state, so the
+        // answer can be sorted by distance; later AirportsViewModel asks again itself after 25 NM.
+        _verbindung.StatusChanged += (_, status) => AufUi(() => _plaetzeFaellig |= status == SimConnectionStatus.Connected);
         _verbindung.AirportsReceived += (_, plaetze) => AufUi(() =>
         {
             Airports.OnAirportsReceived(plaetze, LetzterZustand);
@@ -282,6 +280,11 @@ public sealed class MainViewModel : ObservableObject, IDisposable
     private void ZustandUebernehmen(AircraftState s)
     {
         LetzterZustand = s;
+        if (_plaetzeFaellig)
+        {
+            _plaetzeFaellig = false;
+            Airports.Refresh();
+        }
         if (s.Title != _titel)
         {
             _titel = s.Title;
