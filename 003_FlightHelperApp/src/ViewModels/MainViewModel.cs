@@ -190,6 +190,14 @@ public sealed class MainViewModel : ObservableObject, IDisposable
     public string LandehilfeNote { get => _landehilfeNote; private set => Set(ref _landehilfeNote, value); }
     private string _landehilfeNote = string.Empty;
 
+    /// <summary>Abheben, Steigen, Anflug des geladenen Musters (Geschwindigkeiten-Fenster).</summary>
+    public string Musterspeedtext { get => _musterspeedtext; private set => Set(ref _musterspeedtext, value); }
+    private string _musterspeedtext = string.Empty;
+
+    /// <summary>Wann und wie zum Zielplatz der Route gesunken wird (Sinkflug-Fenster).</summary>
+    public string Sinkflugtext { get => _sinkflugtext; private set => Set(ref _sinkflugtext, value); }
+    private string _sinkflugtext = string.Empty;
+
     public string Pisteninfo { get => _pisteninfo; private set => Set(ref _pisteninfo, value); }
     private string _pisteninfo = Strich;
 
@@ -325,6 +333,9 @@ public sealed class MainViewModel : ObservableObject, IDisposable
         Lampen = Schalterfeld.Bestimmen(s);
 
         Texte(s);
+        Musterspeedtext = Musterspeedrechner.Bestimmen(s) is { } speeds ? Musterspeedrechner.Hinweis(speeds) : string.Empty;
+        var sinkflug = ziel is { } z ? Sinkflugrechner.Bestimmen(s, z.PlatzhoeheFuss, z.EntfernungNm) : null;
+        Sinkflugtext = sinkflug is null ? string.Empty : $"{sinkflug.Kurzfassung} — {Sinkflugrechner.Hinweis(sinkflug, Route.ZielKennung)}";
         ZoneBestimmen();
     }
 
