@@ -105,7 +105,11 @@ public sealed class Triebwerksanzeige : FrameworkElement
             Ladedruckkranz(dc, stil, mitte, radius, bild);
             skalenradius = radius * 0.84 - 2;
         }
-        Propellerring(dc, stil, mitte, skalenradius, bild.PropellerProzent);
+        // Without an engine there is no propeller lever either, so the ring is left out.
+        if (bild.Skala != Triebwerksskala.Keine || bild.PropellerProzent != null)
+        {
+            Propellerring(dc, stil, mitte, skalenradius, bild.PropellerProzent);
+        }
         if (bild.Skala != Triebwerksskala.Keine)
         {
             Skala(dc, stil, mitte, skalenradius, bild);
