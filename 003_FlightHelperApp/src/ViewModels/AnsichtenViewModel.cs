@@ -340,7 +340,7 @@ public sealed class AnsichtenViewModel : ObservableObject
         {
             if (!Aktive.ZeigtAn(art)) continue;
             var kachel = new KachelViewModel(art, _haupt, this);
-            if (art == Kachelart.Landekarte) Landekarte.Add(kachel); else Landewerte.Add(kachel);
+            if (art == Kachelart.Anflugkarte) Landekarte.Add(kachel); else Landewerte.Add(kachel);
         }
     }
 
