@@ -17,7 +17,7 @@ public sealed class ChecklistRepository
     public void Load(string? directory = null)
     {
         _checklists.Clear();
-        var dir = directory ?? DefaultDirectory();
+        var dir = directory ?? ItemHelpRepository.DefaultDirectory("checklisten");
         if (!Directory.Exists(dir))
         {
             return;
@@ -42,20 +42,5 @@ public sealed class ChecklistRepository
         return _checklists.FirstOrDefault(c => !c.IsGeneric && c.TitlePatterns.Any(title.Contains))
             ?? _checklists.FirstOrDefault(c => c.IsGeneric && c.GenericKind == kennwort)
             ?? _checklists.FirstOrDefault(c => c.IsGeneric && c.GenericKind.Length == 0);
-    }
-
-    private static string DefaultDirectory()
-    {
-        var dir = AppContext.BaseDirectory;
-        for (var i = 0; i < 8 && dir is not null; i++)
-        {
-            var candidate = Path.Combine(dir, "data", "checklisten");
-            if (Directory.Exists(candidate))
-            {
-                return candidate;
-            }
-            dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-        }
-        return Path.Combine(AppContext.BaseDirectory, "data", "checklisten");
     }
 }

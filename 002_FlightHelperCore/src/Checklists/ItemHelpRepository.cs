@@ -103,19 +103,20 @@ public sealed class ItemHelpRepository
             .Select(x => x.help)
             .FirstOrDefault();
 
-    private static string DefaultDirectory()
+    /// <summary>data/&lt;unterordner&gt;, gesucht vom Programmordner aufwärts (höchstens 8 Ebenen).</summary>
+    internal static string DefaultDirectory(string unterordner = "hilfe")
     {
         var dir = AppContext.BaseDirectory;
         for (var i = 0; i < 8 && dir is not null; i++)
         {
-            var candidate = Path.Combine(dir, "data", "hilfe");
+            var candidate = Path.Combine(dir, "data", unterordner);
             if (Directory.Exists(candidate))
             {
                 return candidate;
             }
             dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
         }
-        return Path.Combine(AppContext.BaseDirectory, "data", "hilfe");
+        return Path.Combine(AppContext.BaseDirectory, "data", unterordner);
     }
 
     private static ItemHelpSet Parse(string file)
