@@ -19,7 +19,8 @@ public class ChecklistRepositoryTests
             Assert.NotNull(PhaseListMatcher.Match(liste, phase));
         var hilfe = new ItemHelpRepository();
         hilfe.Load();
-        Assert.NotNull(hilfe.Find("C172 Trainer (Demo)", "Batterie-Hauptschalter", Flugzeugart.Kolben));
+        Assert.StartsWith("Batterie", hilfe.Find("C172 Trainer (Demo)", "Batterie-Hauptschalter", Flugzeugart.Kolben)?.SwitchName);
+        Assert.StartsWith("Avionik", hilfe.Find("C172 Trainer (Demo)", "Avionik-Hauptschalter", Flugzeugart.Kolben)?.SwitchName);
         Assert.Null(repository.FindForAircraft("Learjet", Flugzeugart.Jet));
     }
 

@@ -120,10 +120,8 @@ public sealed class AirportsViewModel : ObservableObject {
         // sofern er noch in der Liste steht.
         var previous = _selected?.Ident;
         var match = previous == null ? null : Airports.FirstOrDefault(a => a.Ident == previous);
-        if (match != null) {
-            match.IsSelected = true;
-        } else if (Airports.Count > 0) {
-            Select(Airports[0]);
+        if (match != null || Airports.Count > 0) {
+            Select(match ?? Airports[0]);
         }
 
         AirportsLoaded?.Invoke(this, EventArgs.Empty);

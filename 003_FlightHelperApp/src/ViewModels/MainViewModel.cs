@@ -40,8 +40,8 @@ public sealed class MainViewModel : ObservableObject, IDisposable
     public MainViewModel(bool demo)
     {
         License = new LicenseSession();
-        IsLive = License.IsLicensed && !demo;
-        _verbindung = IsLive ? new SimConnectConnection() : new SimulatedConnection();
+        var echt = License.IsLicensed && !demo;
+        _verbindung = echt ? new SimConnectConnection() : new SimulatedConnection();
 
         Checklist = new ChecklistViewModel();
         Checklist.PropertyChanged += (_, e) =>
@@ -68,7 +68,11 @@ public sealed class MainViewModel : ObservableObject, IDisposable
         _verbindung.StateChanged += (_, s) => AufUi(() => ZustandUebernehmen(s));
         // Once the link stands, the airport list is asked for with the first state, so the
         // answer can be sorted by distance; later AirportsViewModel asks again itself after 25 NM.
-        _verbindung.StatusChanged += (_, status) => AufUi(() => _plaetzeFaellig |= status == SimConnectionStatus.Connected);
+        _verbindung.StatusChanged += (_, status) => AufUi(() =>
+        {
+            _plaetzeFaellig |= status == SimConnectionStatus.Connected;
+            IsLive = echt && status == SimConnectionStatus.Connected;
+        });
         _verbindung.AirportsReceived += (_, plaetze) => AufUi(() =>
         {
             Airports.OnAirportsReceived(plaetze, LetzterZustand);
@@ -83,7 +87,8 @@ public sealed class MainViewModel : ObservableObject, IDisposable
     public LicenseSession License { get; }
 
     /// <summary>Wahr, wenn der echte Simulator verbunden ist, falsch beim Demo-Flug.</summary>
-    public bool IsLive { get; }
+    public bool IsLive { get => _isLive; private set => Set(ref _isLive, value); }
+    private bool _isLive;
 
     public AnsichtenViewModel Ansichten { get; }
     public ChecklistViewModel Checklist { get; }
@@ -301,7 +306,7 @@ public sealed class MainViewModel : ObservableObject, IDisposable
 
         // The flight plan names the approach airport; with its position known it replaces the
         // height-above-ground guess as the trigger for the approach phase.
-        Zielangabe? ziel = Airports.ByIdent.TryGetValue(Route.ZielKennung, out var zielplatz)
+        Zielangabe? ziel = Route.ZielKennung.Length > 0 && Airports.ByIdent.TryGetValue(Route.ZielKennung, out var zielplatz)
             ? new Zielangabe(zielplatz.AltitudeMeters * 3.28084,
                 GeoMath.DistanceNm(s.LatitudeDegrees, s.LongitudeDegrees, zielplatz.Latitude, zielplatz.Longitude))
             : null;
