@@ -153,6 +153,30 @@ public sealed class MainViewModel : ObservableObject, IDisposable
     public string Airspeed { get => _airspeed; private set => Set(ref _airspeed, value); }
     private string _airspeed = Strich;
 
+    public string AirspeedKmh { get => _airspeedKmh; private set => Set(ref _airspeedKmh, value); }
+    private string _airspeedKmh = Strich;
+
+    /// <summary>Fahrt über Grund in kt und km/h, für die Triebwerksanzeige.</summary>
+    public string GroundSpeed { get => _groundSpeed; private set => Set(ref _groundSpeed, value); }
+    private string _groundSpeed = string.Empty;
+
+    public string GroundSpeedKmh { get => _groundSpeedKmh; private set => Set(ref _groundSpeedKmh, value); }
+    private string _groundSpeedKmh = string.Empty;
+
+    /// <summary>Außentemperatur mit Einheit, für die Kopfzeile der Windrose.</summary>
+    public string Temperatur { get => _temperatur; private set => Set(ref _temperatur, value); }
+    private string _temperatur = string.Empty;
+
+    /// <summary>Ob der Autopilot läuft und worauf er eingestellt ist.</summary>
+    public string Autopilot { get => _autopilot; private set => Set(ref _autopilot, value); }
+    private string _autopilot = Strich;
+
+    public Befund Gewichtsbefund { get => _gewichtsbefund; private set => Set(ref _gewichtsbefund, value); }
+    private Befund _gewichtsbefund = new(Stufe.Ruhig, Strich, string.Empty);
+
+    public Befund Vereisungsbefund { get => _vereisungsbefund; private set => Set(ref _vereisungsbefund, value); }
+    private Befund _vereisungsbefund = new(Stufe.Ruhig, Strich, string.Empty);
+
     public string Heading { get => _heading; private set => Set(ref _heading, value); }
     private string _heading = Strich;
 
@@ -170,6 +194,12 @@ public sealed class MainViewModel : ObservableObject, IDisposable
 
     public string Com1Note { get => _com1Note; private set => Set(ref _com1Note, value); }
     private string _com1Note = string.Empty;
+
+    public string Com2 { get => _com2; private set => Set(ref _com2, value); }
+    private string _com2 = Strich;
+
+    public string Transponder { get => _transponder; private set => Set(ref _transponder, value); }
+    private string _transponder = Strich;
 
     public string Callsign { get => _callsign; private set => Set(ref _callsign, value); }
     private string _callsign = Strich;
@@ -198,6 +228,14 @@ public sealed class MainViewModel : ObservableObject, IDisposable
     /// <summary>Abheben, Steigen, Anflug des geladenen Musters (Geschwindigkeiten-Fenster).</summary>
     public string Musterspeedtext { get => _musterspeedtext; private set => Set(ref _musterspeedtext, value); }
     private string _musterspeedtext = string.Empty;
+
+    /// <summary>Überziehen und Reise des Musters, als Hinweis unter den drei Zeilen.</summary>
+    public string Musterspeedhinweis { get => _musterspeedhinweis; private set => Set(ref _musterspeedhinweis, value); }
+    private string _musterspeedhinweis = string.Empty;
+
+    /// <summary>Wie weit es bei stillem Triebwerk reicht und welcher Platz erreichbar ist.</summary>
+    public string Gleitweitetext { get => _gleitweitetext; private set => Set(ref _gleitweitetext, value); }
+    private string _gleitweitetext = string.Empty;
 
     /// <summary>Wann und wie zum Zielplatz der Route gesunken wird (Sinkflug-Fenster).</summary>
     public string Sinkflugtext { get => _sinkflugtext; private set => Set(ref _sinkflugtext, value); }
@@ -338,7 +376,15 @@ public sealed class MainViewModel : ObservableObject, IDisposable
         Lampen = Schalterfeld.Bestimmen(s);
 
         Texte(s);
-        Musterspeedtext = Musterspeedrechner.Bestimmen(s) is { } speeds ? Musterspeedrechner.Hinweis(speeds) : string.Empty;
+        var speeds = Musterspeedrechner.Bestimmen(s);
+        Musterspeedtext = speeds is null
+            ? string.Empty
+            : string.Join(Environment.NewLine, Sprache.T("Abheben {0} kt", speeds.Abheben),
+                Sprache.T("Steigen {0} kt", speeds.Steigen), Sprache.T("Anflug {0} kt", speeds.Anflug));
+        Musterspeedhinweis = speeds is null ? string.Empty : Musterspeedrechner.Hinweis(speeds);
+        var gleitbild = Gleitweitenrechner.Bestimmen(s, Artbestimmung.Bestimmen(s), Airports.Airports.Select(a => a.Info).ToList());
+        Gleitweitetext = gleitbild is null ? string.Empty
+            : Sprache.T("Gleitweite {0} — {1}", Gleitweitenrechner.Kurzfassung(gleitbild), Gleitweitenrechner.Hinweis(gleitbild));
         var sinkflug = ziel is { } z ? Sinkflugrechner.Bestimmen(s, z.PlatzhoeheFuss, z.EntfernungNm) : null;
         Sinkflugtext = sinkflug is null ? string.Empty : $"{sinkflug.Kurzfassung} — {Sinkflugrechner.Hinweis(sinkflug, Route.ZielKennung)}";
         ZoneBestimmen();
@@ -350,6 +396,18 @@ public sealed class MainViewModel : ObservableObject, IDisposable
         Altitude = string.Format(k, "{0:N0} ft", s.AltitudeIndicatedFeet);
         Airspeed = string.Format(k, "{0:N0} kt", s.AirspeedIndicatedKnots);
         Heading = string.Format(k, "{0:000}°", s.HeadingMagneticDegrees);
+        AirspeedKmh = Fahrtangabe.InKmh(s.AirspeedIndicatedKnots);
+        GroundSpeed = string.Format(k, "{0:N0} kt", s.GroundSpeedKnots);
+        GroundSpeedKmh = Fahrtangabe.InKmh(s.GroundSpeedKnots);
+        Temperatur = string.Format(k, "{0:N0} °C", s.OutsideTemperatureCelsius);
+
+        Autopilot = s.AutopilotMaster
+            ? Sprache.T("Autopilot an · Höhe {0:N0} ft · Kurs {1:000}°", s.AutopilotAltitudeTargetFeet, s.AutopilotHeadingTargetDegrees)
+            : Sprache.T("Autopilot aus");
+        Gewichtsbefund = Gewichtspruefung.Pruefen(s)
+            ?? new Befund(Stufe.Ruhig, Sprache.T("kein Gewicht gemeldet"), Sprache.T("Der Simulator meldet kein Gesamt- oder Höchstgewicht."));
+        Vereisungsbefund = Vereisungspruefung.Pruefen(s)
+            ?? new Befund(Stufe.Ruhig, Sprache.T("am Boden"), Sprache.T("Am Boden wird nicht auf Vereisung geprüft."));
 
         Qnh = s.SeaLevelPressureHpa > 0 ? string.Format(k, "{0:0} hPa", s.SeaLevelPressureHpa) : Strich;
         AltimeterSet = s.AltimeterSettingHpa > 0 ? string.Format(k, "{0:0} hPa", s.AltimeterSettingHpa) : Strich;
@@ -360,10 +418,9 @@ public sealed class MainViewModel : ObservableObject, IDisposable
                 : Sprache.T("QNH ist {0} — die Anzeige liegt etwa {1:N0} ft daneben.", Qnh, Math.Abs(s.AltimeterErrorFeet));
 
         Com1 = s.Com1ActiveMhz > 0 ? Mhz(s.Com1ActiveMhz) : Strich;
-        Com1Note = Sprache.T("Standby {0} · COM 2 {1} · Transponder {2}",
-            s.Com1StandbyMhz > 0 ? Mhz(s.Com1StandbyMhz) : Strich,
-            s.Com2ActiveMhz > 0 ? Mhz(s.Com2ActiveMhz) : Strich,
-            s.TransponderCode.Length > 0 ? s.TransponderCode : Strich);
+        Com1Note = Sprache.T("Standby {0}", s.Com1StandbyMhz > 0 ? Mhz(s.Com1StandbyMhz) : Strich);
+        Com2 = s.Com2ActiveMhz > 0 ? Mhz(s.Com2ActiveMhz) : Strich;
+        Transponder = s.TransponderCode.Length > 0 ? s.TransponderCode : Strich;
 
         var kennzeichen = s.Registration.Trim();
         Callsign = kennzeichen.Length > 0 ? kennzeichen : Strich;
