@@ -56,10 +56,12 @@ public class NavigationTests
         var schleife = rechts.Beine[0];
         Assert.Equal((schleife.Von, 3100.0, true), (schleife.Nach, schleife.SollhoeheFuss, schleife.Vorbereitung));
         Assert.Equal(2000, rechts.Beine[1].SollhoeheFuss, 2);
+        Assert.Equal(-0.8, rechts.Beine[1].Nach.NordNm, 6);    // across the field to the downwind side
         Assert.Equal("Eine Schleife einplanen — 1.400 ft abbauen. Du kommst von der anderen Seite: über den Platz und eindrehen.", rechts.Hinweis);
 
         var hoch = Anflugplaner.Bestimmen(Platz, [Piste27], Flieger(-5, 10000), (Piste27, false))!;
         Assert.Equal(("09", 90.0, 2), (hoch.Piste, hoch.LanderichtungWahr, hoch.Schleifen));
+        Assert.Equal([8600.0, 7200.0], hoch.Beine.Take(2).Select(b => b.SollhoeheFuss));   // loop 1 before loop 2
         Assert.Equal(0, Anflugplaner.Bestimmen(Platz, [Piste27], Flieger(-5, 10000) with { OnGround = true })!.Schleifen);
     }
 

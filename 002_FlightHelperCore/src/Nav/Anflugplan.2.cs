@@ -104,7 +104,7 @@ public static class Anflugplaner
 
         if (vonRechts)
             beine.Insert(0, new Anflugbein(Beinart.Ueberflug, "Überflug", eigene,
-                Verschieben(schwelle, landerichtung + 90, GegenanflugAbstandNm),
+                Verschieben(schwelle, landerichtung - 90, GegenanflugAbstandNm),
                 platzhoehe + PlatzrundeFuss + UeberflugUeberPlatzrundeFuss,
                 Vorbereitung: true));
 
@@ -114,7 +114,7 @@ public static class Anflugplaner
 
         for (var i = 0; i < schleifen; i++)
             // Die Schleife wird am Beginn des Gegenanflugs geflogen.
-            beine.Insert(0, new Anflugbein(Beinart.Schleife,
+            beine.Insert(i, new Anflugbein(Beinart.Schleife,
                 schleifen == 1 ? "Schleife" : $"Schleife {i + 1}",
                 beine.FirstOrDefault(b => b.Art == Beinart.Gegenanflug)?.Von ?? eigene,
                 beine.FirstOrDefault(b => b.Art == Beinart.Gegenanflug)?.Von ?? eigene,

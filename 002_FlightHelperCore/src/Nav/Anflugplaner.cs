@@ -96,11 +96,11 @@ public static class Anflugplaner
         List<Anflugbein> beine = platzrunde.ToList();
         if (vonRechts)
         {
-            // The overflight runs from the current position to a point 0.8 nm right of the
-            // threshold at field + 1,500 ft. Its last argument is true like the loops, while the
+            // The overflight runs from the current position across the field to a point 0.8 nm
+            // left of the threshold, on the downwind side, at field + 1,500 ft. Its last argument is true like the loops, while the
             // circuit legs carry false.
             beine.Insert(0, new Anflugbein(Beinart.Ueberflug, Sprachen.Sprache.T("Überflug"), eigene,
-                Verschieben(schwelle, landerichtung + 90, GegenanflugAbstandNm), platzhoehe + PlatzrundeFuss + UeberflugUeberPlatzrundeFuss, true));
+                Verschieben(schwelle, landerichtung - 90, GegenanflugAbstandNm), platzhoehe + PlatzrundeFuss + UeberflugUeberPlatzrundeFuss, true));
         }
         // Height above circuit altitude (field + 1,000 ft), negative when below it; e.g. 3,500 ft
         // indicated at a 500 ft field gives 2,000 ft to lose.
@@ -109,13 +109,13 @@ public static class Anflugplaner
         // Die Schleifen liegen am Anfang des Gegenanflugs.
         for (int i = 0; i < schleifen; i++)
         {
-            // Each loop sits at the start point of the Gegenanflug leg; because each is inserted
-            // at index 0, the loops also end up ahead of the overflight.
+            // Each loop sits at the start point of the Gegenanflug leg; each is inserted at index
+            // i, so the loops keep their order and end up ahead of the overflight.
             Kartenpunkt anfang = beine.FirstOrDefault(b => b.Art == Beinart.Gegenanflug)?.Von ?? eigene;
             // The target drops 1,400 ft per loop number but never below circuit altitude: from
             // 3,500 ft at a 500 ft field, loop 1 targets 2,100 ft and loop 2 would be 700 ft,
             // clamped to 1,500 ft.
-            beine.Insert(0, new Anflugbein(Beinart.Schleife,
+            beine.Insert(i, new Anflugbein(Beinart.Schleife,
                 schleifen == 1 ? Sprachen.Sprache.T("Schleife") : Sprachen.Sprache.T("Schleife {0}", i + 1), anfang, anfang,
                 Math.Max(platzhoehe + PlatzrundeFuss, s.AltitudeIndicatedFeet - SchleifeBautAbFuss * (i + 1)), true));
         }
