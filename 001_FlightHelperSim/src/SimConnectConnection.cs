@@ -551,11 +551,12 @@ public sealed class SimConnectConnection : ISimConnection
 
     private void Senden(Sendeereignis ereignis, uint wert)
     {
-        var sim = _sim ?? throw new InvalidOperationException("Keine Verbindung zum Simulator.");
-        sim.TransmitClientEvent(
+        _ = _sim ?? throw new InvalidOperationException("Keine Verbindung zum Simulator.");
+        // Wie die Abfragen geht das Ereignis aus dem eigenen Thread an SimConnect.
+        _pendingRequests.Enqueue(sim => sim.TransmitClientEvent(
             Microsoft.FlightSimulator.SimConnect.SimConnect.SIMCONNECT_OBJECT_ID_USER,
             ereignis, wert, Sendegruppe.Standard,
-            SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
+            SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY));
     }
 
     public void SetAltimeter(double hectoPascal)

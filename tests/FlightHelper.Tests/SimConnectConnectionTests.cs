@@ -131,11 +131,15 @@ public sealed class SimConnectConnectionTests : IDisposable
     public void Einstellungen_senden_Ereignis_und_Wert()
     {
         Verbinden();
+        _con.RequestNearbyAirports();
         _con.SetAltimeter(1013.25);
         _con.SetComStandby(121.9);
         _con.SetNavStandby(110.3);
         _con.SetTransponder("7000");
         Assert.Throws<ArgumentException>(() => _con.SetTransponder("7080"));
+        Warte(() => _sim.Log.Count(l => l.StartsWith("TransmitClientEvent")) == 4);
+        // Sent from the connection's thread, in turn after the airport request queued before them.
+        Assert.Equal("RequestFacilitiesList AIRPORT AirportList", _sim.Log.First(l => l.StartsWith("RequestFacilities") || l.StartsWith("Transmit")));
         Assert.Equal(["TransmitClientEvent KOHLSMAN_SET 16212", "TransmitClientEvent COM_STBY_RADIO_SET_HZ 121900000",
             "TransmitClientEvent NAV1_STBY_SET_HZ 110300000", "TransmitClientEvent XPNDR_SET 28672"],
             _sim.Log.Where(l => l.StartsWith("TransmitClientEvent")));
