@@ -140,7 +140,7 @@ public sealed class JoystickInput : IDisposable
 
     private const uint JoyReturnButtons = 0x00000080;
     private const uint JoyReturnPov = 0x00000040;
-    private const uint JoyHasPov = 0x00000001;
+    private const uint JoyHasPov = 0x00000010;
     private const uint Erfolg = 0;
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]

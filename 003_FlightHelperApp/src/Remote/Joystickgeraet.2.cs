@@ -13,7 +13,7 @@ public sealed class JoystickInput : IDisposable
 {
     private const uint JoyReturnButtons = 0x80;
     private const uint JoyReturnPov = 0x40;
-    private const uint JoyHasPov = 0x01;
+    private const uint JoyHasPov = 0x10;
     private const uint Erfolg = 0;
 
     public IReadOnlyList<Joystickgeraet> Geraete { get; private set; } = Array.Empty<Joystickgeraet>();

@@ -76,6 +76,12 @@ public sealed class LocalServer : IDisposable
                 var request = Encoding.UTF8.GetString(buffer, 0, length);
                 var path = FirstLinePath(request);
 
+                if (FromWebPage(request))
+                {
+                    await Write(stream, """{"ok":false}""", "403 Forbidden");
+                    return;
+                }
+
                 if (path.StartsWith("/befehl/", StringComparison.OrdinalIgnoreCase))
                 {
                     var name = path["/befehl/".Length..].Trim('/');
@@ -113,6 +119,12 @@ public sealed class LocalServer : IDisposable
         var parts = line.Split(' ');
         return parts.Length >= 2 ? Uri.UnescapeDataString(parts[1]) : string.Empty;
     }
+
+    // Eine Webseite im Browser schickt Origin oder Sec-Fetch-Site mit, die Stream Deck keins davon.
+    private static bool FromWebPage(string request) =>
+        request.Split('\r', '\n').Skip(1).Any(line =>
+            line.StartsWith("Origin:", StringComparison.OrdinalIgnoreCase)
+            || (line.StartsWith("Sec-Fetch-Site:", StringComparison.OrdinalIgnoreCase) && line[15..].Trim() != "none"));
 
     private static async Task Write(NetworkStream stream, string json, string status = "200 OK")
     {

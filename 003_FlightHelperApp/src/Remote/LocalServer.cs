@@ -67,7 +67,11 @@ public sealed class LocalServer : IDisposable
             if (read <= 0) return;
             var request = Encoding.UTF8.GetString(buffer, 0, read);
             var path = FirstLinePath(request);
-            if (path.StartsWith("/befehl/", StringComparison.OrdinalIgnoreCase))
+            if (FromWebPage(request))
+            {
+                await Write(stream, "{\"ok\":false}", "403 Forbidden");
+            }
+            else if (path.StartsWith("/befehl/", StringComparison.OrdinalIgnoreCase))
             {
                 var name = path["/befehl/".Length..].Trim('/');
                 if (Enum.TryParse(name, ignoreCase: true, out AppCommand command))
@@ -99,6 +103,14 @@ public sealed class LocalServer : IDisposable
         var parts = line.Split(' ');
         return parts.Length < 2 ? string.Empty : Uri.UnescapeDataString(parts[1]);
     }
+
+    /// Ein Browser schickt bei Anfragen einer Webseite Origin oder Sec-Fetch-Site mit; die
+    /// Stream Deck und andere Programme schicken keins von beiden. So löst keine fremde Seite
+    /// Befehle aus oder liest den Zustand.
+    private static bool FromWebPage(string request) =>
+        request.Split(['\r', '\n']).Skip(1).Any(line =>
+            line.StartsWith("Origin:", StringComparison.OrdinalIgnoreCase)
+            || (line.StartsWith("Sec-Fetch-Site:", StringComparison.OrdinalIgnoreCase) && line[15..].Trim() != "none"));
 
     private static async Task Write(NetworkStream stream, string json, string status = "200 OK")
     {

@@ -43,6 +43,8 @@ public static class PiperVoice
 
             using var process = Process.Start(start);
             if (process is null) return null;
+            // Beim Abbruch endet auch der Sprachprozess, statt allein weiterzulaufen.
+            using var abbruch = token.Register(() => { try { process.Kill(); } catch { } });
 
             var ausgabe = process.StandardOutput.ReadToEndAsync(token);
             var fehler = process.StandardError.ReadToEndAsync(token);

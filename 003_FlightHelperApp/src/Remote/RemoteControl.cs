@@ -113,7 +113,7 @@ public sealed class RemoteControl
                 break;
             case AppCommand.ShowEmergency:
                 _viewModel.Checklist.NotfallCommand.Execute(null);
-                _announcer.Say(Sprache.T("Notverfahren: {0}", _viewModel.Checklist.ListTitle));
+                _announcer.Say(Sprache.T("Notverfahren: {0}", WithoutBrackets(_viewModel.Checklist.ListTitle)));
                 break;
             case AppCommand.SetAltimeter:
                 _viewModel.QnhSetzenCommand.Execute(null);

@@ -143,6 +143,7 @@ public sealed class ChecklistViewModel : ObservableObject
 
         _currentList = null;
         Items.Clear();
+        SelectedItem = null;
 
         Raise(nameof(SourceText));
         Raise(nameof(ListTitle));

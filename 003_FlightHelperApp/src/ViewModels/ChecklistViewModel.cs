@@ -171,9 +171,10 @@ public sealed class ChecklistViewModel : ObservableObject
             foreach (var list in _checklist.AllLists.Where(l => !l.IsEmergency))
                 ListNames.Add(list.Name);
         // Clearing the current list first means the forced selection below always builds a fresh
-        // list for the new aircraft.
+        // list for the new aircraft; without a checklist no item, and no help, stays selected.
         _currentList = null;
         Items.Clear();
+        SelectedItem = null;
 
         Raise(nameof(SourceText));
         Raise(nameof(ListTitle));

@@ -797,6 +797,10 @@ namespace FlightHelper.App.Windows
 
         protected override void OnClosed(EventArgs e)
         {
+            if (_lerntKuerzel is not null)
+            {
+                KuerzelLernenBeenden();
+            }
             if (_joystick is not null)
             {
                 _joystick.Gedrueckt -= JoystickGedrueckt;
