@@ -40,6 +40,8 @@ public class NavigationTests
         Assert.Equal((Piste27, true), Anflugplaner.BestePiste([Piste36, Piste27], 270, 10));
         Assert.Equal((Piste36, true), Anflugplaner.BestePiste([Piste27, Piste36], 0, 0));
         Assert.Null(Anflugplaner.BestePiste([], 270, 10));
+        var zu = Piste27 with { PrimaryClosed = true };
+        Assert.Equal((zu, false), Anflugplaner.BestePiste([zu], 270, 10));   // a closed end is passed over, even into the wind
         Assert.Null(Anflugplaner.Bestimmen(Platz, [], Flieger(-5, 1500)));
 
         // Left of the centreline, 400 ft above circuit height: the circuit alone.

@@ -50,7 +50,7 @@ public static class Anflugplaner
     /// <summary>Meter → Fuß.</summary>
     private const double FussJeMeter = 3.28084;
 
-    /// <summary>Piste und Richtung mit dem meisten Gegenwind; bei Gleichstand die längere.</summary>
+    /// <summary>Ein Pistenende, auf dem gelandet werden darf, mit dem meisten Gegenwind; bei Gleichstand die längere.</summary>
     public static (RunwayInfo Piste, bool VonHeading)? BestePiste(
         IReadOnlyList<RunwayInfo> pisten, double windRichtungWahr, double windKnoten)
         => pisten
@@ -58,7 +58,8 @@ public static class Anflugplaner
             .Select(e => (e.p, e.Item2,
                 wind: WindComponents.Calculate(e.Item2 ? e.p.HeadingTrue : e.p.OppositeHeadingTrue,
                                                windRichtungWahr, windKnoten)))
-            .OrderByDescending(e => e.wind.HeadwindKnots)
+            .OrderByDescending(e => e.p.LandingAllowedOn(e.Item2))
+            .ThenByDescending(e => e.wind.HeadwindKnots)
             .ThenByDescending(e => e.p.LengthMeters)
             .Select(e => ((RunwayInfo, bool)?) (e.p, e.Item2))
             .FirstOrDefault();

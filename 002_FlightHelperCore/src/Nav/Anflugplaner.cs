@@ -48,21 +48,23 @@ public static class Anflugplaner
     /// </summary>
     private const double FussJeMeter = 3.28084;
 
-    /// <summary>Die Piste, auf die man zufliegt: die mit dem meisten Gegenwind; bei gleichem Gegenwind die längste.</summary>
+    /// <summary>Die Piste, auf die man zufliegt: ein Ende, auf dem gelandet werden darf, dann das mit dem meisten Gegenwind; bei gleichem Gegenwind die längste.</summary>
     /// <returns>Die Piste und ob man sie in Kopf- oder Schwanzrichtung anfliegt; <see langword="null"/>, wenn es keine Piste gibt.</returns>
     public static (RunwayInfo Piste, bool Kopf)? BestePiste(
         IReadOnlyList<RunwayInfo> pisten, double windRichtungWahr, double windKnoten)
     {
         // An empty list yields null, which Bestimmen passes on as no plan.
         if (pisten.Count == 0) { return null; }
-        // Each runway enters twice, once per landing direction, ranked by the headwind
+        // Each runway enters twice, once per landing direction; ends open for landing come first
+        // (RunwayInfo.LandingAllowedOn), then they are ranked by the headwind
         // WindComponents.Calculate gives for that landing heading, with ties going to the longer
         // runway. E.g. with wind from 270°, the direction whose landing heading is 270° outranks
         // its reverse.
         return pisten
             .SelectMany(p => new[] { (p, Kopf: true), (p, Kopf: false) })
             .Select(e => (e.p, e.Kopf, Wind: WindComponents.Calculate(e.Kopf ? e.p.HeadingTrue : e.p.OppositeHeadingTrue, windRichtungWahr, windKnoten)))
-            .OrderByDescending(e => e.Wind.HeadwindKnots)
+            .OrderByDescending(e => e.p.LandingAllowedOn(e.Kopf))
+            .ThenByDescending(e => e.Wind.HeadwindKnots)
             .ThenByDescending(e => e.p.LengthMeters)
             .Select(e => (e.p, e.Kopf))
             .First();
