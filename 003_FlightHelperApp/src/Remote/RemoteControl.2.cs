@@ -126,7 +126,7 @@ public sealed class RemoteControl(MainViewModel viewModel, Announcer announcer)
 
             case AppCommand.ShowEmergency:
                 _viewModel.Checklist.NotfallCommand.Execute(null);
-                _announcer.Say($"Notverfahren: {WithoutBrackets(_viewModel.Checklist.ListTitle)}");
+                if (_viewModel.Checklist.ImNotverfahren) _announcer.Say($"Notverfahren: {WithoutBrackets(_viewModel.Checklist.ListTitle)}");
                 break;
 
             case AppCommand.SetAltimeter:

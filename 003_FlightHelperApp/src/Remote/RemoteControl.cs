@@ -113,7 +113,8 @@ public sealed class RemoteControl
                 break;
             case AppCommand.ShowEmergency:
                 _viewModel.Checklist.NotfallCommand.Execute(null);
-                _announcer.Say(Sprache.T("Notverfahren: {0}", WithoutBrackets(_viewModel.Checklist.ListTitle)));
+                // Without an emergency list nothing opens, and no normal list is announced as one.
+                if (_viewModel.Checklist.ImNotverfahren) _announcer.Say(Sprache.T("Notverfahren: {0}", WithoutBrackets(_viewModel.Checklist.ListTitle)));
                 break;
             case AppCommand.SetAltimeter:
                 _viewModel.QnhSetzenCommand.Execute(null);
