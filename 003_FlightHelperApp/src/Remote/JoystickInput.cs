@@ -56,7 +56,7 @@ public sealed class JoystickInput : IDisposable
             dwSize = (uint)Marshal.SizeOf<JOYINFOEX>(),
             dwFlags = JoyReturnButtons | JoyReturnPov
         };
-        if (joyGetPosEx((uint)geraet.WindowsId, ref info) != Erfolg) return false;
+        if (joyGetPosEx((uint)geraet.WindowsId, ref info) != JoyErrNoError) return false;
         if (!_zustaende.TryGetValue(geraet.WindowsId, out var zustand))
         {
             _zustaende[geraet.WindowsId] = new Zustand { Knoepfe = info.dwButtons, Hut = Joystickauswertung.Hut(info.dwPOV) };
@@ -85,15 +85,15 @@ public sealed class JoystickInput : IDisposable
         for (var i = 0; i < anzahl; i++)
         {
             var caps = default(JOYCAPS);
-            if (joyGetDevCaps((nuint)i, ref caps, (uint)Marshal.SizeOf<JOYCAPS>()) != Erfolg || caps.wNumButtons == 0) continue;
+            if (joyGetDevCaps((nuint)i, ref caps, (uint)Marshal.SizeOf<JOYCAPS>()) != JoyErrNoError || caps.wNumButtons == 0) continue;
             var info = new JOYINFOEX
             {
                 dwSize = (uint)Marshal.SizeOf<JOYINFOEX>(),
                 dwFlags = JoyReturnButtons
             };
-            if (joyGetPosEx((uint)i, ref info) != Erfolg) continue;
+            if (joyGetPosEx((uint)i, ref info) != JoyErrNoError) continue;
             gefunden.Add(new Joystickgeraet(i, $"{caps.wMid:X4}-{caps.wPid:X4}", Klarname(caps),
-                (int)caps.wNumButtons, (caps.wCaps & JoyHasPov) != 0));
+                (int)caps.wNumButtons, (caps.wCaps & JoyCapsHasPov) != 0));
         }
 
         foreach (var id in _zustaende.Keys.Where(id => gefunden.All(g => g.WindowsId != id)).ToList())
@@ -140,8 +140,8 @@ public sealed class JoystickInput : IDisposable
 
     private const uint JoyReturnButtons = 0x00000080;
     private const uint JoyReturnPov = 0x00000040;
-    private const uint JoyHasPov = 0x00000010;
-    private const uint Erfolg = 0;
+    private const uint JoyCapsHasPov = 0x00000010;
+    private const uint JoyErrNoError = 0;
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     private struct JOYCAPS

@@ -13,8 +13,8 @@ public sealed class JoystickInput : IDisposable
 {
     private const uint JoyReturnButtons = 0x80;
     private const uint JoyReturnPov = 0x40;
-    private const uint JoyHasPov = 0x10;
-    private const uint Erfolg = 0;
+    private const uint JoyCapsHasPov = 0x10;
+    private const uint JoyErrNoError = 0;
 
     public IReadOnlyList<Joystickgeraet> Geraete { get; private set; } = Array.Empty<Joystickgeraet>();
     public event Action<Joystickdruck>? Gedrueckt;
@@ -73,7 +73,7 @@ public sealed class JoystickInput : IDisposable
             dwFlags = JoyReturnButtons | JoyReturnPov,
         };
 
-        if (joyGetPosEx((uint)geraet.WindowsId, ref info) != Erfolg) return false;
+        if (joyGetPosEx((uint)geraet.WindowsId, ref info) != JoyErrNoError) return false;
 
         if (!_zustaende.TryGetValue(geraet.WindowsId, out var frueher))
         {
@@ -118,19 +118,19 @@ public sealed class JoystickInput : IDisposable
         for (var id = 0; id < anzahl; id++)
         {
             var caps = default(JOYCAPS);
-            if (joyGetDevCaps((nuint)id, ref caps, (uint)Marshal.SizeOf<JOYCAPS>()) != Erfolg) continue;
+            if (joyGetDevCaps((nuint)id, ref caps, (uint)Marshal.SizeOf<JOYCAPS>()) != JoyErrNoError) continue;
             if (caps.wNumButtons == 0) continue;
 
             // Nur Geräte, die tatsächlich antworten.
             var info = new JOYINFOEX { dwSize = (uint)Marshal.SizeOf<JOYINFOEX>(), dwFlags = JoyReturnButtons };
-            if (joyGetPosEx((uint)id, ref info) != Erfolg) continue;
+            if (joyGetPosEx((uint)id, ref info) != JoyErrNoError) continue;
 
             gefunden.Add(new Joystickgeraet(
                 WindowsId: id,
                 Kennung: $"{caps.wMid:X4}-{caps.wPid:X4}",
                 Name: Klarname(caps),
                 AnzahlKnoepfe: (int)caps.wNumButtons,
-                HatHutschalter: (caps.wCaps & JoyHasPov) != 0));
+                HatHutschalter: (caps.wCaps & JoyCapsHasPov) != 0));
         }
 
         // Zustände veralteter Geräte entlassen.
