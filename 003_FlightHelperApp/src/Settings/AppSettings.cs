@@ -29,7 +29,7 @@ public sealed class WindowPlacementSetting
     /// </summary>
     public int Width => Right - Left;
     public int Height => Bottom - Top;
-    public int ShowCmd { get; set; } = 1; // SW_SHOWNORMAL
+    public int ShowCmd { get; set; } = Windows.NativeWindowPlacement.SwShowNormal;
 }
 
 public sealed class AppSettings
