@@ -48,9 +48,9 @@ public static class Farbwerk
     /// </summary>
     private static void NeuZeichnenAnstossen()
     {
-        var fenster = Application.Current;
-        if (fenster is null) return;
-        foreach (Window w in fenster.Windows) Invalidieren(w);
+        var anwendung = Application.Current;
+        if (anwendung is null) return;
+        foreach (Window w in anwendung.Windows) Invalidieren(w);
     }
 
     /// <summary>
