@@ -11,7 +11,7 @@ using FlightHelper.Core.Sprachen;
 namespace FlightHelper.Core.Nav;
 public readonly record struct Windbild( double RichtungWahr, double Knoten, double RelativGrad, double GegenwindKnoten, double SeitenwindKnoten, bool VonLinks )
 {
-    private static CultureInfo De
+    private static CultureInfo Kultur
         => Sprache.Kultur;
     /// <summary>
     /// Speeds below this many knots, such as 0.8, count as calm.
@@ -20,9 +20,9 @@ public readonly record struct Windbild( double RichtungWahr, double Knoten, doub
     public bool Windstille
         => Knoten < Windstillegrenze;
     public string Richtungstext
-        => Windstille ? "—" : Math.Round( RichtungWahr ).ToString( "000", De ) + "°";
+        => Windstille ? "—" : Math.Round( RichtungWahr ).ToString( "000", Kultur ) + "°";
     public string Knotentext
-        => Windstille ? "0" : Math.Round( Knoten ).ToString( "N0", De );
+        => Windstille ? "0" : Math.Round( Knoten ).ToString( "N0", Kultur );
     public string Kurztext
     {
         get
@@ -35,10 +35,10 @@ public readonly record struct Windbild( double RichtungWahr, double Knoten, doub
             // wording: zero or positive reads as headwind, negative as tailwind.
             string längs = Math.Abs( GegenwindKnoten ) < 0.5
                 ? Sprache.T( "kein Längswind" )
-                : GegenwindKnoten >= 0 ? Sprache.T( "{0} kt Gegenwind", Math.Abs( GegenwindKnoten ).ToString( "N0", De ) ) : Sprache.T( "{0} kt Rückenwind", Math.Abs( GegenwindKnoten ).ToString( "N0", De ) );
+                : GegenwindKnoten >= 0 ? Sprache.T( "{0} kt Gegenwind", Math.Abs( GegenwindKnoten ).ToString( "N0", Kultur ) ) : Sprache.T( "{0} kt Rückenwind", Math.Abs( GegenwindKnoten ).ToString( "N0", Kultur ) );
             string quer = SeitenwindKnoten < 0.5
                 ? Sprache.T( "kein Seitenwind" )
-                : VonLinks ? Sprache.T( "{0} kt von links", SeitenwindKnoten.ToString( "N0", De ) ) : Sprache.T( "{0} kt von rechts", SeitenwindKnoten.ToString( "N0", De ) );
+                : VonLinks ? Sprache.T( "{0} kt von links", SeitenwindKnoten.ToString( "N0", Kultur ) ) : Sprache.T( "{0} kt von rechts", SeitenwindKnoten.ToString( "N0", Kultur ) );
             return längs + " · " + quer;
         }
     }
