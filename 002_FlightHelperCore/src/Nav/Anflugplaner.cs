@@ -135,18 +135,18 @@ public static class Anflugplaner
         double rechtwinkligWahr = landerichtung - 90;
         // The point 2 nm out on the extended centreline before the threshold, where the final leg
         // begins.
-        Kartenpunkt aufsetzpunkt = Verschieben(schwelle, landerichtung + 180, EndanflugNm);
-        Kartenpunkt gegenanflug = Verschieben(aufsetzpunkt, rechtwinkligWahr, GegenanflugAbstandNm);
+        Kartenpunkt endanflugAnfang = Verschieben(schwelle, landerichtung + 180, EndanflugNm);
+        Kartenpunkt queranflugAnfang = Verschieben(endanflugAnfang, rechtwinkligWahr, GegenanflugAbstandNm);
         // The downwind leg starts abeam a point 1 nm past the threshold in the landing direction
         // and runs back to abeam the 2 nm point.
-        Kartenpunkt queranflug = Verschieben(Verschieben(schwelle, landerichtung, GegenanflugVerlaengerungNm), rechtwinkligWahr, GegenanflugAbstandNm);
+        Kartenpunkt gegenanflugAnfang = Verschieben(Verschieben(schwelle, landerichtung, GegenanflugVerlaengerungNm), rechtwinkligWahr, GegenanflugAbstandNm);
         // The base leg targets field + 600 ft and the final leg ends at field elevation; all
         // circuit legs carry false.
         return
         [
-            new Anflugbein(Beinart.Gegenanflug, Sprachen.Sprache.T("Gegenanflug"), queranflug, gegenanflug, rundeHoehe, false),
-            new Anflugbein(Beinart.Queranflug, Sprachen.Sprache.T("Queranflug"), gegenanflug, aufsetzpunkt, platzhoehe + 600, false),
-            new Anflugbein(Beinart.Endanflug, Sprachen.Sprache.T("Endanflug"), aufsetzpunkt, schwelle, platzhoehe, false),
+            new Anflugbein(Beinart.Gegenanflug, Sprachen.Sprache.T("Gegenanflug"), gegenanflugAnfang, queranflugAnfang, rundeHoehe, false),
+            new Anflugbein(Beinart.Queranflug, Sprachen.Sprache.T("Queranflug"), queranflugAnfang, endanflugAnfang, platzhoehe + 600, false),
+            new Anflugbein(Beinart.Endanflug, Sprachen.Sprache.T("Endanflug"), endanflugAnfang, schwelle, platzhoehe, false),
         ];
     }
 
