@@ -142,7 +142,6 @@ public static class FlightPlanReader
         double dezimal = grad + minuten / 60 + sekunden / 3600;
         string richtung = match.Groups[prefix + "Sign"].Value;
         // Only S and W negate the value; N, E and O stay positive.
-        bool siedwarts = richtung is "S" or "W";
-        return siedwarts ? -dezimal : dezimal;
+        return richtung is "S" or "W" ? -dezimal : dezimal;
     }
 }
