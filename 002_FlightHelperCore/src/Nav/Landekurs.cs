@@ -31,8 +31,7 @@ public static class Landekurs
     /// <returns>Abweichung in -180..180 Grad.</returns>
     public static double Abweichung(double a, double b)
     {
-        double d = Normalisieren(a - b + 180.0) - 180.0;
-        return d;
+        return Normalisieren(a - b + 180.0) - 180.0;
     }
 
     /// <summary>Winkel in den Bereich 0..360 Grad bringen.</summary>
