@@ -76,11 +76,11 @@ public sealed class Ansicht
         {
             return false;
         }
-        var beide = Kachelliste.Info(art);
+        var info = Kachelliste.Info(art);
         var ziel = Kachelliste.Info(zielArt);
         // Nur innerhalb des eigenen Bereichs und nur ziehbare Kacheln.
-        if (!beide.Ziehbar || !ziel.Ziehbar
-            || beide.Bereich != ziel.Bereich)
+        if (!info.Ziehbar || !ziel.Ziehbar
+            || info.Bereich != ziel.Bereich)
         {
             return false;
         }
