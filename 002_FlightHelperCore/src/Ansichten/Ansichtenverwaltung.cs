@@ -252,9 +252,9 @@ public sealed class Ansichtenverwaltung
         foreach (var vorlage in werk)
         {
             // The lookup is by name; if the saved state holds a name twice, the first one wins.
-            var gespeichert2 = gespeichert.FirstOrDefault(a => a.Name == vorlage.Name);
+            var gefunden = gespeichert.FirstOrDefault(a => a.Name == vorlage.Name);
             // Was der Profi an ihr geändert hat, gilt.
-            ergebnis.Add(gespeichert2 is not null && gespeichert2.Geaendert ? gespeichert2 : vorlage);
+            ergebnis.Add(gefunden is not null && gefunden.Geaendert ? gefunden : vorlage);
         }
 
         // Was niemand liefert, sondern der Profi angelegt hat, behält seine
