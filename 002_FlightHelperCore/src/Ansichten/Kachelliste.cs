@@ -66,48 +66,48 @@ public static class Kachelliste
         new(Kachelart.Grundwerte, Kachelbereich.Fliegen, "HÖHE, FAHRT, STEUERKURS",
             "Die Werte, auf die man ständig schaut: die Höhe als Rundinstrument, mit der "
             + "Steigrate als Band daneben und der Meterzahl im Gerät — dazu Fahrt in Knoten "
-            + "und km/h und der Steuerkurs.", 472),
+            + "und km/h und der Steuerkurs.", Kachelinfo.Spalte2),
         new(Kachelart.Windrose, Kachelbereich.Fliegen, "WIND UND TRIMMUNG",
             "Rundinstrument: woher der Wind bezogen auf deine Nase kommt, mit der Geschwindigkeit "
             + "als Zahl in der Mitte. Am Rand die drei Trimmachsen als Bänder — Quer oben, Seite "
-            + "unten, das Höhenruder senkrecht rechts.", 230),
+            + "unten, das Höhenruder senkrecht rechts.", Kachelinfo.Spalte1),
         new(Kachelart.Klappen, Kachelbereich.Fliegen, "KLAPPEN",
             "Senkrechte Skala mit genau so vielen Rasten, wie dieses Muster hat — „Stufe 2“ sagt "
-            + "wenig, solange man nicht weiß, wie viele es gibt.", 230),
+            + "wenig, solange man nicht weiß, wie viele es gibt.", Kachelinfo.Spalte1),
         new(Kachelart.Musterspeeds, Kachelbereich.Fliegen, "GESCHWINDIGKEITEN, SINKFLUG, GLEITWEITE",
             "Drei Zeilen: Abheben, Steigen, Anflug — die Zahlen des geladenen Flugzeugs statt der "
             + "Angabe „laut Handbuch“. Darunter, ab wo und mit welcher Rate gesunken werden muss, "
             + "um auf Platzrundenhöhe anzukommen. Und zuletzt, wie weit es bei stillem Triebwerk "
-            + "noch reicht und welcher Platz dann erreichbar wäre.", 472),
+            + "noch reicht und welcher Platz dann erreichbar wäre.", Kachelinfo.Spalte2),
 
         new(Kachelart.Triebwerk, Kachelbereich.Systeme, "TRIEBWERK",
             "Rundinstrument: Drehzahl mit grünem, gelbem und rotem Bogen — bei Turbine und Turboprop "
             + "stattdessen die Fanstufe N1. Am Verstellpropeller kommt im äußeren Kranz ein zweiter "
             + "Zeiger für den Ladedruck dazu — im Instrument kurz „MP“, im Cockpit steht „MAN PRESS“ "
             + "daran: Der Gashebel stellt damit die Leistung, der Propellerhebel die Drehzahl. Innen "
-            + "zeigt ein Ring die Stellung des Propellerhebels.", 230),
+            + "zeigt ein Ring die Stellung des Propellerhebels.", Kachelinfo.Spalte1),
         new(Kachelart.Kraftstoff, Kachelbereich.Systeme, "KRAFTSTOFF",
             "Tankuhr von E bis F, darunter der Verbrauch und wie lange und wie weit es damit noch "
-            + "reicht. Ohne Angabe des Simulators zur Tankgröße bleibt die Skala leer.", 230),
+            + "reicht. Ohne Angabe des Simulators zur Tankgröße bleibt die Skala leer.", Kachelinfo.Spalte1),
         new(Kachelart.Schalterfeld, Kachelbereich.Systeme, "SCHALTER UND LAMPEN",
             "Alles, was nur an oder aus ist, als Leuchtfelder wie im Cockpit: Batterie, Avionik, "
-            + "Lichter, Kraftstoffpumpe, Pitotheizung, Parkbremse und Fahrwerk. Dunkel heißt aus.", 472),
+            + "Lichter, Kraftstoffpumpe, Pitotheizung, Parkbremse und Fahrwerk. Dunkel heißt aus.", Kachelinfo.Spalte2),
         new(Kachelart.Autopilot, Kachelbereich.Systeme, "AUTOPILOT, GEWICHT, VEREISUNG",
             "Drei Zeilen: ob der Autopilot läuft und worauf er eingestellt ist, das Abfluggewicht "
-            + "gegen das Höchstgewicht und die Warnung vor Vereisung.", 472),
+            + "gegen das Höchstgewicht und die Warnung vor Vereisung.", Kachelinfo.Spalte2),
 
         new(Kachelart.Hoehenmesser, Kachelbereich.Cockpit, "HÖHENMESSER UND QNH",
             "Worauf der Höhenmesser steht, worauf er stehen sollte und wie weit die Anzeige "
-            + "danebenliegt — mit Knopf zum Setzen.", 472),
+            + "danebenliegt — mit Knopf zum Setzen.", Kachelinfo.Spalte2),
         new(Kachelart.Funkvorschlag, Kachelbereich.Cockpit, "FUNK — VORSCHLAG",
-            "Welche Station jetzt dran ist, mit Knopf zum Legen auf COM 1 Standby.", 472),
+            "Welche Station jetzt dran ist, mit Knopf zum Legen auf COM 1 Standby.", Kachelinfo.Spalte2),
         new(Kachelart.Com1, Kachelbereich.Cockpit, "FUNKGERÄTE",
             "COM 1, COM 2 und der Transponder untereinander wie im Instrumentenbrett — mit Knopf "
-            + "für den Standardcode 7000.", 472),
+            + "für den Standardcode 7000.", Kachelinfo.Spalte2),
         new(Kachelart.Funkspruch, Kachelbereich.Cockpit, "FUNKSPRUCH — SO SAGST DU ES",
-            "Der Wortlaut zum Vorlesen — der Simulator gibt nur nummerierte Menüpunkte aus.", 472),
+            "Der Wortlaut zum Vorlesen — der Simulator gibt nur nummerierte Menüpunkte aus.", Kachelinfo.Spalte2),
         new(Kachelart.Rufzeichen, Kachelbereich.Cockpit, "RUFZEICHEN (KENNZEICHEN)",
-            "Wie das eigene Flugzeug im Funk heißt, ausgeschrieben nach dem Buchstabieralphabet.", 472),
+            "Wie das eigene Flugzeug im Funk heißt, ausgeschrieben nach dem Buchstabieralphabet.", Kachelinfo.Spalte2),
 
         new(Kachelart.Uebersichtskarte, Kachelbereich.Navigation, "ÜBERSICHT",
             "Karte der näheren Umgebung mit den Plätzen ringsum.", 220, Ziehbar: false),
