@@ -15,7 +15,7 @@ public readonly record struct Windbild(
     double SeitenwindKnoten,
     bool VonLinks)
 {
-    private static readonly CultureInfo Kultur = CultureInfo.GetCultureInfo("de-DE");
+    private static readonly CultureInfo De = CultureInfo.GetCultureInfo("de-DE");
 
     /// <summary>Unter dieser Stärke (kt) gilt der Wind als Windstille.</summary>
     public const double Windstillegrenze = 1;
@@ -26,10 +26,10 @@ public readonly record struct Windbild(
     /// <summary>Woher – „180°" (wahr). Bei Windstille ein „—".</summary>
     public string Richtungstext => Windstille
         ? "—"
-        : Math.Round(RichtungWahr).ToString("000", Kultur) + "°";
+        : Math.Round(RichtungWahr).ToString("000", De) + "°";
 
     /// <summary>Wie stark – ganze Knoten. Bei Windstille „0".</summary>
-    public string Knotentext => Windstille ? "0" : Math.Round(Knoten).ToString("N0", Kultur);
+    public string Knotentext => Windstille ? "0" : Math.Round(Knoten).ToString("N0", De);
 
     /// <summary>
     /// Der Wind als Längswind und Seitenwind: „5 kt Gegenwind · 3 kt von rechts".
@@ -44,11 +44,11 @@ public readonly record struct Windbild(
 
             var lang = Math.Abs(GegenwindKnoten) < 0.5
                 ? "kein Längswind"
-                : Math.Abs(GegenwindKnoten).ToString("N0", Kultur) + " kt "
+                : Math.Abs(GegenwindKnoten).ToString("N0", De) + " kt "
                   + (GegenwindKnoten >= 0 ? "Gegenwind" : "Rückenwind");
             var quer = SeitenwindKnoten < 0.5
                 ? "kein Seitenwind"
-                : SeitenwindKnoten.ToString("N0", Kultur) + " kt von " + (VonLinks ? "links" : "rechts");
+                : SeitenwindKnoten.ToString("N0", De) + " kt von " + (VonLinks ? "links" : "rechts");
             return lang + " · " + quer;
         }
     }
