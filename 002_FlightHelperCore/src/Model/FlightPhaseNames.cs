@@ -10,7 +10,7 @@ public static class FlightPhaseNames
     /// Each German phase name goes through Sprache.T, so the result follows the user's language.
     /// Unknown, and any value not listed, gives a plain dash that is not translated.
     /// </summary>
-    public static string ToGerman(this FlightPhase phase) => phase switch
+    public static string Anzeigename(this FlightPhase phase) => phase switch
     {
         FlightPhase.Preflight => Sprachen.Sprache.T("Vorflug"),
         FlightPhase.AfterStart => Sprachen.Sprache.T("Nach dem Anlassen"),

@@ -123,7 +123,7 @@ public sealed class MainViewModel : ObservableObject, IDisposable
     private AircraftState? _letzterZustand;
 
     /// <summary>Die Flugphase im Klartext.</summary>
-    public string Phase => _phase.ToGerman();
+    public string Phase => _phase.Anzeigename();
 
     /// <summary>Die Kennung des Bedienteils zum gewählten Checklistenpunkt; leer, wenn keins passt.</summary>
     public string AktiveZone { get => _aktiveZone; private set => Set(ref _aktiveZone, value); }
