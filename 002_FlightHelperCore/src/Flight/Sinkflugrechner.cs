@@ -23,23 +23,23 @@ public sealed record Sinkflugplan(Sinkflugstand Stand, int AbzubauenFuss, double
             {
                 Sinkflugstand.NochNichtSinken => Sprache.T(
                     "in {0} NM · {1} ft/min",
-                    NochBisSinkbeginnNm.ToString("N1", De),
-                    SinkrateFpm.ToString("N0", De)
+                    NochBisSinkbeginnNm.ToString("N1", Kultur),
+                    SinkrateFpm.ToString("N0", Kultur)
                 ),
                 Sinkflugstand.JetztSinken => Sprache.T(
                     "jetzt sinken · {0} ft/min",
-                    SinkrateFpm.ToString("N0", De)
+                    SinkrateFpm.ToString("N0", Kultur)
                 ),
                 Sinkflugstand.ZuHoch => Sprache.T(
                     "zu hoch · {0} ft/min nötig",
-                    SinkrateFpm.ToString("N0", De)
+                    SinkrateFpm.ToString("N0", Kultur)
                 ),
                 _ => Sprache.T("kein Sinkflug nötig"),
             };
         }
     }
 
-    private static CultureInfo De => Sprache.Kultur;
+    private static CultureInfo Kultur => Sprache.Kultur;
 }
 
 /// <summary>

@@ -28,7 +28,7 @@ public static class Trimmrechner
 
     /// <summary>Neutral: unter einem halben Prozent des Ausschlags.</summary>
     private const double NeutralSchwelle = 0.005;
-    private static CultureInfo De => Sprache.Kultur;
+    private static CultureInfo Kultur => Sprache.Kultur;
 
     /// <summary>
     /// Die Trimmwerte in der Reihenfolge <b>Höhe · Quer · Seite</b>.
@@ -51,14 +51,14 @@ public static class Trimmrechner
         var anteil = Math.Clamp(grad / grenze, -1.0, 1.0);
 
         return new Trimmwert(Trimmachse.Hoehe, Sprache.T("HÖHENRUDER"), anteil,
-            grad.ToString("N1", De) + "°", Math.Abs(anteil) < NeutralSchwelle);
+            grad.ToString("N1", Kultur) + "°", Math.Abs(anteil) < NeutralSchwelle);
     }
 
     private static Trimmwert Prozentachse(Trimmachse achse, string name, double prozent)
     {
         var anteil = Math.Clamp(prozent / 100.0, -1.0, 1.0);
         return new Trimmwert(achse, name, anteil,
-            prozent.ToString("N1", De) + " %", Math.Abs(anteil) < NeutralSchwelle);
+            prozent.ToString("N1", Kultur) + " %", Math.Abs(anteil) < NeutralSchwelle);
     }
 }
 
