@@ -112,8 +112,7 @@ public static class Sinkflugrechner
         if (abzubauen <= ToleranzFuss)
             return new Sinkflugplan(Sinkflugstand.SchonTief, 0, 0, 0, 0);
 
-        double hoeheProNm = FussJeNm;
-        double streckeNoetig = abzubauen / hoeheProNm;
+        double streckeNoetig = abzubauen / FussJeNm;
         double nochBis = entfernungNm - streckeNoetig;
 
         // Noch Strecke bis zum Sinkbeginn: die Rate folgt aus der
@@ -124,7 +123,7 @@ public static class Sinkflugrechner
                 Runden(abzubauen),
                 streckeNoetig,
                 nochBis,
-                Rate(s.GroundSpeedKnots * (hoeheProNm / 60))
+                Rate(s.GroundSpeedKnots * (FussJeNm / 60))
             );
 
         // Sonst die Rate, die auf der Reststrecke noetig ist.
