@@ -43,8 +43,8 @@ public sealed record RunwayInfo(
     // never relaxed by this switch.
     public bool LandingAllowedOn(bool primaer)
     {
-        bool z = primaer ? PrimaryClosed : SecondaryClosed;
+        bool geschlossen = primaer ? PrimaryClosed : SecondaryClosed;
         bool flagsFehlen = !PrimaryLanding && !SecondaryLanding && SecondaryName.Length > 0;
-        return !z && ((primaer ? PrimaryLanding : SecondaryLanding) || flagsFehlen);
+        return !geschlossen && ((primaer ? PrimaryLanding : SecondaryLanding) || flagsFehlen);
     }
 }
