@@ -28,7 +28,7 @@ public static class Drehzahlband
     };
 
     // Nur fürs Schätzen aus der Höchstdrehzahl, wenn die Marke nicht in der Liste steht.
-    private const double GruenAbAnteil = 0.6;
+    internal const double GruenAbAnteil = 0.6;
     private const double GelbAbAnteil = 0.95;
 
     /// <summary>

@@ -208,7 +208,7 @@ public static class Triebwerksbildrechner
         if (bereich == Drehzahlbereich.Gelb)
             return Sprache.T("gelber Bereich — nicht auf Dauer");
 
-        bool geschaetzt = s.MaxEngineRpm > 0 && Math.Abs(grenzen.GruenAb - s.MaxEngineRpm * 0.6) <= 1;
+        bool geschaetzt = s.MaxEngineRpm > 0 && Math.Abs(grenzen.GruenAb - s.MaxEngineRpm * Drehzahlband.GruenAbAnteil) <= 1;
 
         return geschaetzt
             ? Sprache.T("grün ab {0} (geschätzt), rot ab {1}", Zahl(grenzen.GruenAb), Zahl(grenzen.RotAb))
