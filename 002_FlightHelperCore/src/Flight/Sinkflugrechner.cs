@@ -23,23 +23,23 @@ public sealed record Sinkflugplan(Sinkflugstand Stand, int AbzubauenFuss, double
             {
                 Sinkflugstand.NochNichtSinken => Sprache.T(
                     "in {0} NM · {1} ft/min",
-                    NochBisSinkbeginnNm.ToString("N1", De),
-                    SinkrateFpm.ToString("N0", De)
+                    NochBisSinkbeginnNm.ToString("N1", Kultur),
+                    SinkrateFpm.ToString("N0", Kultur)
                 ),
                 Sinkflugstand.JetztSinken => Sprache.T(
                     "jetzt sinken · {0} ft/min",
-                    SinkrateFpm.ToString("N0", De)
+                    SinkrateFpm.ToString("N0", Kultur)
                 ),
                 Sinkflugstand.ZuHoch => Sprache.T(
                     "zu hoch · {0} ft/min nötig",
-                    SinkrateFpm.ToString("N0", De)
+                    SinkrateFpm.ToString("N0", Kultur)
                 ),
                 _ => Sprache.T("kein Sinkflug nötig"),
             };
         }
     }
 
-    private static CultureInfo De => Sprache.Kultur;
+    private static CultureInfo Kultur => Sprache.Kultur;
 }
 
 /// <summary>
@@ -112,8 +112,7 @@ public static class Sinkflugrechner
         if (abzubauen <= ToleranzFuss)
             return new Sinkflugplan(Sinkflugstand.SchonTief, 0, 0, 0, 0);
 
-        double hoeheProNm = FussJeNm;
-        double streckeNoetig = abzubauen / hoeheProNm;
+        double streckeNoetig = abzubauen / FussJeNm;
         double nochBis = entfernungNm - streckeNoetig;
 
         // Noch Strecke bis zum Sinkbeginn: die Rate folgt aus der
@@ -124,7 +123,7 @@ public static class Sinkflugrechner
                 Runden(abzubauen),
                 streckeNoetig,
                 nochBis,
-                Rate(s.GroundSpeedKnots * (hoeheProNm / 60))
+                Rate(s.GroundSpeedKnots * (FussJeNm / 60))
             );
 
         // Sonst die Rate, die auf der Reststrecke noetig ist.
