@@ -32,13 +32,13 @@ public sealed record Sinkflugplan(
     public string Kurzfassung => Stand switch
     {
         Sinkflugstand.NochNichtSinken =>
-            $"in {NochBisSinkbeginnNm.ToString("N1", Kultur)} NM · {SinkrateFpm.ToString("N0", Kultur)} ft/min",
-        Sinkflugstand.JetztSinken => $"jetzt sinken · {SinkrateFpm.ToString("N0", Kultur)} ft/min",
-        Sinkflugstand.ZuHoch => $"zu hoch · {SinkrateFpm.ToString("N0", Kultur)} ft/min nötig",
+            $"in {NochBisSinkbeginnNm.ToString("N1", De)} NM · {SinkrateFpm.ToString("N0", De)} ft/min",
+        Sinkflugstand.JetztSinken => $"jetzt sinken · {SinkrateFpm.ToString("N0", De)} ft/min",
+        Sinkflugstand.ZuHoch => $"zu hoch · {SinkrateFpm.ToString("N0", De)} ft/min nötig",
         _ => "kein Sinkflug nötig"
     };
 
-    private static readonly CultureInfo Kultur = CultureInfo.GetCultureInfo("de-DE");
+    private static readonly CultureInfo De = CultureInfo.GetCultureInfo("de-DE");
 }
 
 /// <summary>

@@ -21,7 +21,7 @@ public sealed record Trimmwert(Trimmachse Achse, string Name, double Anteil, str
 /// </summary>
 public static class Trimmrechner
 {
-    private static readonly CultureInfo Kultur = new("de-DE");
+    private static readonly CultureInfo De = new("de-DE");
 
     /// <summary>Ersatzgrenze für den Höhenruder-Trimm, wenn die Maschine keine Grenzen nennt (flugpraxis.md, F-2.2).</summary>
     public const double ErsatzGrenzeGrad = 20.0;
@@ -60,7 +60,7 @@ public static class Trimmrechner
         double anteil = Math.Clamp(grad / grenze, -1.0, 1.0);
         return new Trimmwert(
             Trimmachse.Hoehe, "HÖHENRUDER",
-            anteil, grad.ToString("N1", Kultur) + "°",
+            anteil, grad.ToString("N1", De) + "°",
             Math.Abs(anteil) < NeutralSchwelle);
     }
 
@@ -73,7 +73,7 @@ public static class Trimmrechner
         double anteil = Math.Clamp(prozent / 100.0, -1.0, 1.0);
         return new Trimmwert(
             achse, name,
-            anteil, prozent.ToString("N1", Kultur) + " %",
+            anteil, prozent.ToString("N1", De) + " %",
             Math.Abs(anteil) < NeutralSchwelle);
     }
 }

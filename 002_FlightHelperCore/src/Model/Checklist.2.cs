@@ -50,7 +50,7 @@ public sealed class ChecklistItem
 /// <summary>Deutsche Bezeichnungen der Flugphasen.</summary>
 public static class FlightPhaseNames
 {
-    public static string Anzeigename(this FlightPhase phase) => phase switch
+    public static string ToGerman(this FlightPhase phase) => phase switch
     {
         FlightPhase.Preflight => "Vorflug",
         FlightPhase.AfterStart => "Nach dem Anlassen",
