@@ -1,23 +1,21 @@
+/*
+ * Holds one entry of a route sequence, either a waypoint or a procedure, with optional position
+ * and altitude.
+ */
 namespace FlightHelper.Core.Model;
 
-/// <summary>Art eines Wegpunkts der Route.</summary>
-public enum RouteWaypointKind
+/// <summary>
+/// Ein Datensatz der Flugplan-Sequenz. Die Geo-Koordinaten sind optional.
+/// </summary>
+public sealed record RouteWaypoint(
+    string Ident, RouteWaypointKind Kind)
 {
-    Airport,
-    Vor,
-    Ndb,
-    Fix,
-    Unknown,
-}
-
-/// <summary>Wegpunkt einer Route mit optionaler Position und Höhe.</summary>
-public sealed record RouteWaypoint(string Ident, RouteWaypointKind Kind)
-{
-    /// <summary>Position des Wegpunkts; leer, wenn sie nicht bekannt ist.</summary>
     public double? Latitude { get; init; }
     public double? Longitude { get; init; }
-
-    /// <summary>Höhe in Fuß.</summary>
     public double? AltitudeFeet { get; init; }
+
+    /// <summary>
+    /// Both coordinates are required, so altitude alone gives false.
+    /// </summary>
     public bool HasPosition => Latitude.HasValue && Longitude.HasValue;
 }
