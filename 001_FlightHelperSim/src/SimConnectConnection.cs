@@ -266,7 +266,7 @@ public sealed class SimConnectConnection : ISimConnection
 
     private void OnRecvAirportList(Microsoft.FlightSimulator.SimConnect.SimConnect sender, SIMCONNECT_RECV_AIRPORT_LIST data)
     {
-        foreach (var eintrag in (object[])data.rgData)
+        foreach (var eintrag in data.rgData)
         {
             if (eintrag is not SIMCONNECT_DATA_FACILITY_AIRPORT platz) continue;
             _airportBuffer.Add(new AirportInfo(
@@ -285,10 +285,10 @@ public sealed class SimConnectConnection : ISimConnection
         switch (art)
         {
             case SIMCONNECT_FACILITY_DATA_TYPE.AIRPORT:
-                if (((object[])data.Data).FirstOrDefault() is AirportFacility platz) _pendingAirport = platz;
+                if (data.Data.FirstOrDefault() is AirportFacility platz) _pendingAirport = platz;
                 break;
             case SIMCONNECT_FACILITY_DATA_TYPE.RUNWAY:
-                if (((object[])data.Data).FirstOrDefault() is RunwayFacility piste)
+                if (data.Data.FirstOrDefault() is RunwayFacility piste)
                     _runwayBuffer.Add(new RunwayInfo(
                         RunwayNaming.Format(piste.PrimaryNumber, piste.PrimaryDesignator),
                         RunwayNaming.Format(piste.SecondaryNumber, piste.SecondaryDesignator),
@@ -296,8 +296,8 @@ public sealed class SimConnectConnection : ISimConnection
                         piste.Latitude, piste.Longitude, piste.AltitudeMeters)
                     {
                         PatternAltitudeFeet = piste.PatternAltitudeMeters * FussJeMeter,
-                        EdgeLights = (int)piste.EdgeLights,
-                        CenterLights = (int)piste.CenterLights,
+                        EdgeLights = piste.EdgeLights,
+                        CenterLights = piste.CenterLights,
                         PrimaryClosed = piste.PrimaryClosed != 0,
                         SecondaryClosed = piste.SecondaryClosed != 0,
                         PrimaryLanding = piste.PrimaryLanding != 0,
@@ -309,14 +309,14 @@ public sealed class SimConnectConnection : ISimConnection
                     });
                 break;
             case SIMCONNECT_FACILITY_DATA_TYPE.FREQUENCY:
-                if (((object[])data.Data).FirstOrDefault() is FrequencyFacility frequenz)
+                if (data.Data.FirstOrDefault() is FrequencyFacility frequenz)
                     _frequencyBuffer.Add(new FrequencyInfo(
                         (FrequencyKind)frequenz.Type,
                         frequenz.FrequencyHz / 1_000_000.0,
                         (frequenz.Name ?? string.Empty).Trim()));
                 break;
             case SIMCONNECT_FACILITY_DATA_TYPE.VOR:
-                if (((object[])data.Data).FirstOrDefault() is IlsFacility ils)
+                if (data.Data.FirstOrDefault() is IlsFacility ils)
                     LandehilfeUebernehmen(data.UserRequestId, ils);
                 break;
         }
