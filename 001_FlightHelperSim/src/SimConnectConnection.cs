@@ -281,8 +281,7 @@ public sealed class SimConnectConnection : ISimConnection
 
     private void OnRecvFacilityData(Microsoft.FlightSimulator.SimConnect.SimConnect sender, SIMCONNECT_RECV_FACILITY_DATA data)
     {
-        var art = (SIMCONNECT_FACILITY_DATA_TYPE)data.Type;
-        switch (art)
+        switch ((SIMCONNECT_FACILITY_DATA_TYPE)data.Type)
         {
             case SIMCONNECT_FACILITY_DATA_TYPE.AIRPORT:
                 if (data.Data.FirstOrDefault() is AirportFacility platz) _pendingAirport = platz;
