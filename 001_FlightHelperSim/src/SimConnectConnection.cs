@@ -27,7 +27,7 @@ public sealed class SimConnectConnection : ISimConnection
     private AirportFacility? _pendingAirport;
     private AirportDetail? _letzteDetails;
     private List<RunwayInfo> _pisten = [];
-    private readonly Dictionary<uint, (int Pisten, bool Primaer, string Kennung)> _ilsAnfragen = [];
+    private readonly Dictionary<uint, (int Pistenindex, bool Primaer, string Kennung)> _ilsAnfragen = [];
     private uint _naechsteIlsNummer = 1000;
 
     private Microsoft.FlightSimulator.SimConnect.SimConnect? _sim;
@@ -347,10 +347,10 @@ public sealed class SimConnectConnection : ISimConnection
         var sim = _sim;
         if (sim is null) return;
         _ilsAnfragen.Clear();
-        for (var platz = 0; platz < _pisten.Count; platz++)
+        for (var i = 0; i < _pisten.Count; i++)
         {
-            Fragen(platz, true);
-            Fragen(platz, false);
+            Fragen(i, true);
+            Fragen(i, false);
         }
 
         void Fragen(int index, bool primaer)
@@ -374,12 +374,12 @@ public sealed class SimConnectConnection : ISimConnection
     {
         if (!_ilsAnfragen.TryGetValue(anfrage, out var anfrageDaten)) return;
         _ilsAnfragen.Remove(anfrage);
-        if (_letzteDetails is null || anfrageDaten.Pisten >= _pisten.Count) return;
+        if (_letzteDetails is null || anfrageDaten.Pistenindex >= _pisten.Count) return;
 
-        var piste = _pisten[anfrageDaten.Pisten];
+        var piste = _pisten[anfrageDaten.Pistenindex];
         var landehilfe = AlsLandehilfe(ils, anfrageDaten.Kennung, piste.HeadingOf(anfrageDaten.Primaer));
         if (landehilfe is null) return;
-        _pisten[anfrageDaten.Pisten] = anfrageDaten.Primaer
+        _pisten[anfrageDaten.Pistenindex] = anfrageDaten.Primaer
             ? piste with { PrimaryIls = landehilfe }
             : piste with { SecondaryIls = landehilfe };
         _letzteDetails = _letzteDetails with { Runways = _pisten.ToList() };
