@@ -103,7 +103,7 @@ public sealed class SimulatedConnection : ISimConnection, IDisposable
         }
         // Targets are held to the 0–900 s loop. A target at or below the current flight time adds
         // no steps, so this never rewinds.
-        var ziel = Math.Clamp(bisFlugzeit, 0, 900);
+        var ziel = Math.Clamp(bisFlugzeit, 0, Demoflug.Dauer);
         // Ein Schritt je Tick-Intervall, damit dasselbe Ziel denselben Zustand ergibt wie der Live-Lauf.
         var schritt = Tick.TotalSeconds * TimeScale;
         // Ohne vorhandenen Zustand zuerst einen Schritt erzeugen.
@@ -163,7 +163,7 @@ public sealed class SimulatedConnection : ISimConnection, IDisposable
         _t += schritt;
         // Wrap example: 899.2 + 1.6 = 900.8 exceeds 900, so time, fuel and the NAV receiver
         // restart from zero at about step 563.
-        if (_t > 900)
+        if (_t > Demoflug.Dauer)
         {
             _t = 0;          // Flug von vorn beginnen
             _fuel = 53.0;
@@ -189,7 +189,7 @@ public sealed class SimulatedConnection : ISimConnection, IDisposable
         var hoehe = Demoflug.Hoehe(_t, _streckeNm);
         // Height above ground subtracts a fixed offset from indicated altitude and never goes
         // negative; it also drives the cloud flag and the outside temperature below.
-        var hoeheUeberGrund = Math.Max(0, hoehe - 882.54596);
+        var hoeheUeberGrund = Math.Max(0, hoehe - Demoflug.PlatzhoeheFuss);
         var (lat, lon) = Demoflug.Lage(_streckeNm, Demoflug.Versatz(_t, _streckeNm));
         var kursUeberGrund = Demoflug.KursUeberGrund(_t, _streckeNm);
         var steuerkurs = Demoflug.Steuerkurs(_t, _streckeNm);
@@ -225,7 +225,7 @@ public sealed class SimulatedConnection : ISimConnection, IDisposable
             AirspeedIndicatedKnots = fahrt,
             GroundSpeedKnots = fahrtUeberGrund,
             VerticalSpeedFpm = Demoflug.Steigrate(_t),
-            HeadingMagneticDegrees = (steuerkurs - 2.5 + 360) % 360,
+            HeadingMagneticDegrees = (steuerkurs - Demoflug.Missweisung + 360) % 360,
             LatitudeDegrees = lat,
             LongitudeDegrees = lon,
             EngineRunning = motorLaeuft,
@@ -241,7 +241,7 @@ public sealed class SimulatedConnection : ISimConnection, IDisposable
             ElevatorTrimDegrees = -3.5 + (Math.Sin(_t / 40) * 2.5),
             ElevatorTrimUpLimitDegrees = 14.0,
             ElevatorTrimDownLimitDegrees = 8.0,
-            MagneticVariationDegrees = 2.5,
+            MagneticVariationDegrees = Demoflug.Missweisung,
             AileronTrimPercent = Math.Sin(_t / 12) * 12,
             RudderTrimPercent = amBoden ? 0 : -4,
             AutopilotMaster = !amBoden && _t is > 200 and < 600,
@@ -256,12 +256,12 @@ public sealed class SimulatedConnection : ISimConnection, IDisposable
             DestinationEte = TimeSpan.FromSeconds(Math.Max(60, 3600 - (_t * 3))),
             DesiredTrackDegrees = 95,
             WaypointBearingDegrees = 97,
-            GroundTrackDegrees = (kursUeberGrund - 2.5 + 360) % 360,
+            GroundTrackDegrees = (kursUeberGrund - Demoflug.Missweisung + 360) % 360,
             CrossTrackNm = Math.Sin(_t / 40) * 0.4,
             WaypointIndex = 1 + ((int)(_t / 180) % 4),
             WaypointCount = 5,
-            WindSpeedKnots = 9,
-            WindDirectionDegrees = 250,
+            WindSpeedKnots = Demoflug.WindKnoten,
+            WindDirectionDegrees = Demoflug.WindRichtung,
             OutsideTemperatureCelsius = 18 - (hoeheUeberGrund / 1000 * 2),
             SeaLevelPressureHpa = 1013,
             AltimeterSettingHpa = _demoQnh,
