@@ -305,8 +305,8 @@ public sealed class SimulatedConnection : ISimConnection, IDisposable
 
     public void RequestAirportDetail(string icao, string region)
     {
-        var ilfs = new Landehilfe("ILFS", "BASEL ILS 15", 109.9, 154, 151.5, 3.0, true, true, false, Landesystemart.Keins);
-        var iblm = new Landehilfe("IBLM", "BASEL ILS 26", 110.3, 264, 261.5, 3.0, true, false, false, Landesystemart.Keins);
+        var ilfs = new Landehilfe("ILFS", "BASEL ILS 15", DemoNavempfaenger.Ils15, 154, 151.5, 3.0, true, true, false, Landesystemart.Keins);
+        var iblm = new Landehilfe("IBLM", "BASEL ILS 26", DemoNavempfaenger.Ils26, 264, 261.5, 3.0, true, false, false, Landesystemart.Keins);
         // Every ICAO gets the same two runways with ILS and three frequencies. Only LFSB gets a
         // real name; any other code gets a localized demo name with the code filled in.
         var detail = new AirportDetail(icao, icao == "LFSB" ? "Basel Mulhouse Freiburg" : Sprache.T("Demo-Platz {0}", icao),
