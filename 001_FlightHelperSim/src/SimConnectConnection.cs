@@ -27,7 +27,7 @@ public sealed class SimConnectConnection : ISimConnection
     private AirportFacility? _pendingAirport;
     private AirportDetail? _letzteDetails;
     private List<RunwayInfo> _pisten = [];
-    private readonly Dictionary<uint, (int Pisten, bool Primaer, string Kennung)> _ilsAnfragen = [];
+    private readonly Dictionary<uint, (int Pistenindex, bool Primaer, string Kennung)> _ilsAnfragen = [];
     private uint _naechsteIlsNummer = 1000;
 
     private Microsoft.FlightSimulator.SimConnect.SimConnect? _sim;
@@ -266,7 +266,7 @@ public sealed class SimConnectConnection : ISimConnection
 
     private void OnRecvAirportList(Microsoft.FlightSimulator.SimConnect.SimConnect sender, SIMCONNECT_RECV_AIRPORT_LIST data)
     {
-        foreach (var eintrag in (object[])data.rgData)
+        foreach (var eintrag in data.rgData)
         {
             if (eintrag is not SIMCONNECT_DATA_FACILITY_AIRPORT platz) continue;
             _airportBuffer.Add(new AirportInfo(
@@ -281,14 +281,13 @@ public sealed class SimConnectConnection : ISimConnection
 
     private void OnRecvFacilityData(Microsoft.FlightSimulator.SimConnect.SimConnect sender, SIMCONNECT_RECV_FACILITY_DATA data)
     {
-        var art = (SIMCONNECT_FACILITY_DATA_TYPE)data.Type;
-        switch (art)
+        switch ((SIMCONNECT_FACILITY_DATA_TYPE)data.Type)
         {
             case SIMCONNECT_FACILITY_DATA_TYPE.AIRPORT:
-                if (((object[])data.Data).FirstOrDefault() is AirportFacility platz) _pendingAirport = platz;
+                if (data.Data.FirstOrDefault() is AirportFacility platz) _pendingAirport = platz;
                 break;
             case SIMCONNECT_FACILITY_DATA_TYPE.RUNWAY:
-                if (((object[])data.Data).FirstOrDefault() is RunwayFacility piste)
+                if (data.Data.FirstOrDefault() is RunwayFacility piste)
                     _runwayBuffer.Add(new RunwayInfo(
                         RunwayNaming.Format(piste.PrimaryNumber, piste.PrimaryDesignator),
                         RunwayNaming.Format(piste.SecondaryNumber, piste.SecondaryDesignator),
@@ -296,8 +295,8 @@ public sealed class SimConnectConnection : ISimConnection
                         piste.Latitude, piste.Longitude, piste.AltitudeMeters)
                     {
                         PatternAltitudeFeet = piste.PatternAltitudeMeters * FussJeMeter,
-                        EdgeLights = (int)piste.EdgeLights,
-                        CenterLights = (int)piste.CenterLights,
+                        EdgeLights = piste.EdgeLights,
+                        CenterLights = piste.CenterLights,
                         PrimaryClosed = piste.PrimaryClosed != 0,
                         SecondaryClosed = piste.SecondaryClosed != 0,
                         PrimaryLanding = piste.PrimaryLanding != 0,
@@ -309,14 +308,14 @@ public sealed class SimConnectConnection : ISimConnection
                     });
                 break;
             case SIMCONNECT_FACILITY_DATA_TYPE.FREQUENCY:
-                if (((object[])data.Data).FirstOrDefault() is FrequencyFacility frequenz)
+                if (data.Data.FirstOrDefault() is FrequencyFacility frequenz)
                     _frequencyBuffer.Add(new FrequencyInfo(
                         (FrequencyKind)frequenz.Type,
                         frequenz.FrequencyHz / 1_000_000.0,
                         (frequenz.Name ?? string.Empty).Trim()));
                 break;
             case SIMCONNECT_FACILITY_DATA_TYPE.VOR:
-                if (((object[])data.Data).FirstOrDefault() is IlsFacility ils)
+                if (data.Data.FirstOrDefault() is IlsFacility ils)
                     LandehilfeUebernehmen(data.UserRequestId, ils);
                 break;
         }
@@ -348,10 +347,10 @@ public sealed class SimConnectConnection : ISimConnection
         var sim = _sim;
         if (sim is null) return;
         _ilsAnfragen.Clear();
-        for (var platz = 0; platz < _pisten.Count; platz++)
+        for (var i = 0; i < _pisten.Count; i++)
         {
-            Fragen(platz, true);
-            Fragen(platz, false);
+            Fragen(i, true);
+            Fragen(i, false);
         }
 
         void Fragen(int index, bool primaer)
@@ -375,12 +374,12 @@ public sealed class SimConnectConnection : ISimConnection
     {
         if (!_ilsAnfragen.TryGetValue(anfrage, out var anfrageDaten)) return;
         _ilsAnfragen.Remove(anfrage);
-        if (_letzteDetails is null || anfrageDaten.Pisten >= _pisten.Count) return;
+        if (_letzteDetails is null || anfrageDaten.Pistenindex >= _pisten.Count) return;
 
-        var piste = _pisten[anfrageDaten.Pisten];
+        var piste = _pisten[anfrageDaten.Pistenindex];
         var landehilfe = AlsLandehilfe(ils, anfrageDaten.Kennung, piste.HeadingOf(anfrageDaten.Primaer));
         if (landehilfe is null) return;
-        _pisten[anfrageDaten.Pisten] = anfrageDaten.Primaer
+        _pisten[anfrageDaten.Pistenindex] = anfrageDaten.Primaer
             ? piste with { PrimaryIls = landehilfe }
             : piste with { SecondaryIls = landehilfe };
         _letzteDetails = _letzteDetails with { Runways = _pisten.ToList() };
