@@ -45,7 +45,7 @@ public sealed class AnflugkarteView : FrameworkElement
     /// </summary>
     public AnflugkarteView() => ClipToBounds = true;
 
-    private static System.Globalization.CultureInfo De => Sprache.Kultur;
+    private static System.Globalization.CultureInfo Kultur => Sprache.Kultur;
 
     protected override void OnRender(DrawingContext dc)
     {
@@ -103,21 +103,21 @@ public sealed class AnflugkarteView : FrameworkElement
         {
             // A glide angle is shown only when the aid has a glide path and the angle is positive.
             string gleitweg = hilfe.HatGleitweg && hilfe.GleitwinkelGrad > 0
-                ? " · " + hilfe.GleitwinkelGrad.ToString("N1", De) + "°"
+                ? " · " + hilfe.GleitwinkelGrad.ToString("N1", Kultur) + "°"
                 : " · " + Sprache.T("ohne Gleitweg");
-            Schreiben(dc, Sprache.T("ILS {0} · Kurs {1:F0}°{2}", hilfe.Megahertz.ToString("F2", De), hilfe.LandekursMissweisend, gleitweg),
+            Schreiben(dc, Sprache.T("ILS {0} · Kurs {1:F0}°{2}", hilfe.Megahertz.ToString("F2", Kultur), hilfe.LandekursMissweisend, gleitweg),
                       akzent, 11, 8, 30);
         }
 
-        Schreiben(dc, sicht.HoeheFuss.ToString("N0", De) + " ft", text, 13, 8, h - 20, vonUnten: true);
+        Schreiben(dc, sicht.HoeheFuss.ToString("N0", Kultur) + " ft", text, 13, 8, h - 20, vonUnten: true);
         // Circuit height is taken as field elevation plus 1000 ft; field 500 ft at 2100 ft gives
         // 600 ft above.
         double ueberRunde = sicht.HoeheFuss - (plan.PlatzhoeheFuss + 1000);
         // Deviations under 100 ft, e.g. 1450 ft against 1500 ft, produce no line.
         if (Math.Abs(ueberRunde) >= 100)
             Schreiben(dc, ueberRunde > 0
-                    ? Sprache.T("{0} ft über Platzrundenhöhe", ueberRunde.ToString("N0", De))
-                    : Sprache.T("{0} ft darunter", Math.Abs(ueberRunde).ToString("N0", De)),
+                    ? Sprache.T("{0} ft über Platzrundenhöhe", ueberRunde.ToString("N0", Kultur))
+                    : Sprache.T("{0} ft darunter", Math.Abs(ueberRunde).ToString("N0", Kultur)),
                 ueberRunde > 0 ? warn : leise, 11, 8, h - 4, vonUnten: true);
     }
 
@@ -166,7 +166,7 @@ public sealed class AnflugkarteView : FrameworkElement
             Point von = aufSchirm(bein.Von), nach = aufSchirm(bein.Nach);
             dc.DrawLine(pen, von, nach);
             dc.DrawEllipse(farbe, null, nach, 3, 3);
-            Schreiben(dc, bein.SollhoeheFuss.ToString("N0", De) + " ft", text, 11, nach.X + 6, nach.Y - 14);
+            Schreiben(dc, bein.SollhoeheFuss.ToString("N0", Kultur) + " ft", text, 11, nach.X + 6, nach.Y - 14);
             Schreiben(dc, bein.Name, leise, 9, nach.X + 6, nach.Y + 1);
         }
     }
@@ -211,7 +211,7 @@ public sealed class AnflugkarteView : FrameworkElement
                                   bool mittig = false, bool vonUnten = false)
     {
         if (string.IsNullOrEmpty(inhalt)) return;
-        var ft = new FormattedText(inhalt, De, FlowDirection.LeftToRight, Instrumentenstil.Beschriftung, groesse, pinsel, 1.25);
+        var ft = new FormattedText(inhalt, Kultur, FlowDirection.LeftToRight, Instrumentenstil.Beschriftung, groesse, pinsel, 1.25);
         if (mittig) dc.DrawText(ft, new Point(x - ft.Width / 2, y - ft.Height / 2));
         else dc.DrawText(ft, new Point(x, vonUnten ? y - ft.Height : y));
     }

@@ -41,7 +41,7 @@ public sealed class CourseMapControl : FrameworkElement
         set => SetValue(WindProperty, value);
     }
 
-    private static CultureInfo De => Sprache.Kultur;
+    private static CultureInfo Kultur => Sprache.Kultur;
 
     protected override void OnRender(DrawingContext dc)
     {
@@ -101,7 +101,7 @@ public sealed class CourseMapControl : FrameworkElement
         }
 
         double kopfgrad = Math.Max(9, r * 0.13);
-        Instrumentenstil.Schreiben(dc, Math.Round(kurs).ToString("000", De) + "°", stil.Schrift, kopfgrad, 2, 0, ziffern: true);
+        Instrumentenstil.Schreiben(dc, Math.Round(kurs).ToString("000", Kultur) + "°", stil.Schrift, kopfgrad, 2, 0, ziffern: true);
         if (!wind.Windstille)
         {
             FormattedText windtext = Instrumentenstil.Zahl(wind.Richtungstext + " / " + wind.Knotentext + " kt", stil.Achtung, kopfgrad);
@@ -109,9 +109,9 @@ public sealed class CourseMapControl : FrameworkElement
         }
         string plan = zustand.HasActiveFlightPlan
             ? Sprache.T("Sollkurs {0}° · Peilung {1}° · {2} {3} NM",
-                Math.Round(zustand.DesiredTrackDegrees).ToString("000", De),
-                Math.Round(zustand.WaypointBearingDegrees).ToString("000", De),
-                zustand.NextWaypointId, zustand.NextWaypointDistanceNm.ToString("N1", De))
+                Math.Round(zustand.DesiredTrackDegrees).ToString("000", Kultur),
+                Math.Round(zustand.WaypointBearingDegrees).ToString("000", Kultur),
+                zustand.NextWaypointId, zustand.NextWaypointDistanceNm.ToString("N1", Kultur))
             : Sprache.T("Kein Flugplan aktiv.");
         Instrumentenstil.EingepasstSchreiben(dc, plan, stil.Leise, 11, breite, hoehe - 2);
     }
@@ -123,7 +123,7 @@ public sealed class CourseMapControl : FrameworkElement
         90 => Sprache.IstEnglisch ? "E" : "O",
         180 => "S",
         270 => "W",
-        _ => (grad / 10).ToString(De),
+        _ => (grad / 10).ToString(Kultur),
     };
 
     /// <summary>Das Dreieck oben am Rand steht für die Nase.</summary>

@@ -70,7 +70,7 @@ public sealed class Triebwerksanzeige : FrameworkElement
     /// Scale digits are formatted with the culture from Sprache.Kultur, so number style follows the
     /// chosen language.
     /// </summary>
-    private static CultureInfo De => Sprache.Kultur;
+    private static CultureInfo Kultur => Sprache.Kultur;
 
     /// <summary>
     /// Das Gehäuse mit der Skala, am Verstellpropeller dazu der Ladedruckkranz, innen der
@@ -187,7 +187,7 @@ public sealed class Triebwerksanzeige : FrameworkElement
             if (hauptmarke && radius >= 34)
             {
                 // In hundreds mode the label is divided by 100, so the 2500 mark reads 25.
-                string ziffer = bild.Skala == Triebwerksskala.Drehzahl ? (wert / 100).ToString("N0", De) : wert.ToString("N0", De);
+                string ziffer = bild.Skala == Triebwerksskala.Drehzahl ? (wert / 100).ToString("N0", Kultur) : wert.ToString("N0", Kultur);
                 Point lage = Instrumentenstil.AufDemRing(mitte, radius * 0.72, winkel);
                 Instrumentenstil.Schreiben(dc, ziffer, stil.Schrift, Math.Max(8, radius * 0.15), lage.X, lage.Y, true, true);
             }

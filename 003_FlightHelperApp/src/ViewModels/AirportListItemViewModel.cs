@@ -25,7 +25,7 @@ public sealed class AirportListItemViewModel : ObservableObject
     }
 
     // Zahlenformat der eingestellten Sprache.
-    private static CultureInfo De => Sprache.Kultur;
+    private static CultureInfo Kultur => Sprache.Kultur;
 
     public AirportInfo Info { get; }
 
@@ -57,7 +57,7 @@ public sealed class AirportListItemViewModel : ObservableObject
     public void UpdatePosition(double latitude, double longitude)
     {
         DistanceNm = GeoMath.DistanceNm(latitude, longitude, Info.Latitude, Info.Longitude);
-        Distance = DistanceNm.ToString("N1", De) + " nm";
-        Bearing = GeoMath.BearingDegrees(latitude, longitude, Info.Latitude, Info.Longitude).ToString("N0", De) + "°";
+        Distance = DistanceNm.ToString("N1", Kultur) + " nm";
+        Bearing = GeoMath.BearingDegrees(latitude, longitude, Info.Latitude, Info.Longitude).ToString("N0", Kultur) + "°";
     }
 }

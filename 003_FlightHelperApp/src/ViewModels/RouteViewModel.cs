@@ -26,7 +26,7 @@ namespace FlightHelper.App.ViewModels;
 /// </summary>
 public sealed class RouteViewModel : ObservableObject, IDisposable
 {
-    private static System.Globalization.CultureInfo De => Sprache.Kultur;
+    private static System.Globalization.CultureInfo Kultur => Sprache.Kultur;
 
     private readonly Func<IReadOnlyDictionary<string, AirportInfo>> _airportLookup;
     /// <summary>
@@ -351,7 +351,7 @@ public sealed class RouteViewModel : ObservableObject, IDisposable
         if (_route.PlanType.Length > 0) teile.Add(_route.PlanType);
         // Formatted with the UI language's culture; N0 rounds to whole miles with group
         // separators.
-        teile.Add($"{nm.ToString("N0", De)} nm");
+        teile.Add($"{nm.ToString("N0", Kultur)} nm");
         if (_route.DepartureRunway.Length > 0 || _route.ArrivalRunway.Length > 0)
             teile.Add(Sprache.T("Piste {0} → {1}", _route.DepartureRunway, _route.ArrivalRunway).Replace("  ", " "));
         if (_route.IsDirect) teile.Add(Sprache.T("Direktflug"));

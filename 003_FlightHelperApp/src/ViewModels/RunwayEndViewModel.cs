@@ -17,7 +17,7 @@ public sealed class RunwayEndViewModel : ObservableObject
     private bool _isBest;
 
     // Zahlenformat der eingestellten Sprache.
-    private static CultureInfo De => Sprache.Kultur;
+    private static CultureInfo Kultur => Sprache.Kultur;
 
     public RunwayEndViewModel(string name, double headingTrue, double lengthMeters, double widthMeters)
     {
@@ -35,7 +35,7 @@ public sealed class RunwayEndViewModel : ObservableObject
     /// Example in English number format: heading 273.4, length 2500 and width 45 give "273° · 2,500
     /// m × 45 m".
     /// </summary>
-    public string Geometry => $"{HeadingTrue.ToString("N0", De)}° · {_lengthMeters.ToString("N0", De)} m × {_widthMeters.ToString("N0", De)} m";
+    public string Geometry => $"{HeadingTrue.ToString("N0", Kultur)}° · {_lengthMeters.ToString("N0", Kultur)} m × {_widthMeters.ToString("N0", Kultur)} m";
 
     public string Wind
     {
