@@ -2,7 +2,7 @@
  * Draws a course-up approach chart around the own aircraft, which stays fixed just below the
  * centre. OnRender reads the theme brushes and falls back to a hint text when there is no view or
  * plan. Otherwise it picks a scale so the farthest chart point fits inside the outer ring. It then
- * maps every chart point to the screen through the local function Wb and draws rings, runway,
+ * maps every chart point to the screen through the local function AufSchirm and draws rings, runway,
  * legs, aircraft and north arrow, followed by the header, ILS and altitude text.
  */
 using System.Windows;
@@ -84,15 +84,15 @@ public sealed class AnflugkarteView : FrameworkElement
         double proNm = radius / bereich;
         // Positive ostwaerts moves right and positive hinten moves down, so points behind the
         // aircraft appear below it.
-        Point Wb(Kartenpunkt p)
+        Point AufSchirm(Kartenpunkt p)
         {
             (double ostwaerts, double hinten) = Kartenrechner.AufSchirm(p, sicht.Eigene, sicht.KursGrad);
             return new Point(mitte.X + ostwaerts * proNm, mitte.Y + hinten * proNm);
         }
 
         Entfernungsringe(dc, mitte, radius, bereich, linie, leise);
-        Piste(dc, plan, Wb, linie, text);
-        Beine(dc, plan, Wb, akzent, warn, text, leise, proNm);
+        Piste(dc, plan, AufSchirm, linie, text);
+        Beine(dc, plan, AufSchirm, akzent, warn, text, leise, proNm);
         Flugzeug(dc, mitte, text);
         Nordpfeil(dc, sicht.KursGrad, w, h, leise);
 
