@@ -245,8 +245,8 @@ public sealed class Triebwerksanzeige : FrameworkElement
     {
         // Half the base width becomes an angle as arc length over radius, converted to degrees:
         // width 10 at radius 100 gives 0.05 rad, about 2.9 degrees either side.
-        double richtung = breite / 2 / radius * (180.0 / Math.PI);
-        return Instrumentenstil.AufDemRing(mitte, radius, winkel + (links ? -richtung : richtung));
+        double halberWinkel = breite / 2 / radius * (180.0 / Math.PI);
+        return Instrumentenstil.AufDemRing(mitte, radius, winkel + (links ? -halberWinkel : halberWinkel));
     }
 
     /// <summary>Die Stellung auf der Ladedruckskala in Winkeln — sie reicht nur von 10 bis 35.</summary>
@@ -257,8 +257,8 @@ public sealed class Triebwerksanzeige : FrameworkElement
     {
         double ringmitte = radius * 0.5;
         double ring = Math.Max(2.5, radius * 0.05);
-        // breite holds the end angle of the sweep, +120 degrees, not a width.
-        double breite = Anfangswinkel + Skalenbogen;
+        // ende holds the end angle of the sweep, +120 degrees.
+        double ende = Anfangswinkel + Skalenbogen;
         if (prozent == null)
         {
             // ohne Meldung gestrichelt statt als leerer Kreis: leerer Fortschrittsring liest sich als 0 Prozent
@@ -268,11 +268,11 @@ public sealed class Triebwerksanzeige : FrameworkElement
                 StartLineCap = PenLineCap.Round,
                 EndLineCap = PenLineCap.Round
             };
-            dc.DrawGeometry(null, punkte, Instrumentenstil.Bogenform(mitte, ringmitte, Anfangswinkel, breite));
+            dc.DrawGeometry(null, punkte, Instrumentenstil.Bogenform(mitte, ringmitte, Anfangswinkel, ende));
             return;
         }
 
-        Instrumentenstil.Bogen(dc, mitte, ringmitte, Anfangswinkel, breite, stil.Linie, ring, true);
+        Instrumentenstil.Bogen(dc, mitte, ringmitte, Anfangswinkel, ende, stil.Linie, ring, true);
         // Percent is clamped to 0..100 and mapped onto the sweep: 50 gives 0 degrees and 150 is
         // drawn as 100.
         double zeiger = Anfangswinkel + Skalenbogen * Math.Clamp(prozent.Value, 0, 100) / 100.0;
