@@ -113,15 +113,15 @@ public sealed class Windrose : FrameworkElement
         Point spitze = Instrumentenstil.AufDemRing(mitte, radius * 0.94, relativGrad);
         Point fuss = Instrumentenstil.AufDemRing(mitte, radius * 0.50, relativGrad);
         dc.DrawLine(new Pen(stil.Grenze, Math.Max(2, radius * 0.035)) { StartLineCap = PenLineCap.Round }, spitze, fuss);
-        double fuss_ = radius * 0.74;
+        double basisradius = radius * 0.74;
         StreamGeometry pfeilspitze = new StreamGeometry();
         using (StreamGeometryContext sg = pfeilspitze.Open())
         {
             // The arrowhead's tip is the inner end, fuss, and its base lies at 74% of the radius,
             // 8 degrees either side, so the arrow points toward the centre.
             sg.BeginFigure(fuss, true, true);
-            sg.LineTo(Instrumentenstil.AufDemRing(mitte, fuss_, relativGrad - 8), true, false);
-            sg.LineTo(Instrumentenstil.AufDemRing(mitte, fuss_, relativGrad + 8), true, false);
+            sg.LineTo(Instrumentenstil.AufDemRing(mitte, basisradius, relativGrad - 8), true, false);
+            sg.LineTo(Instrumentenstil.AufDemRing(mitte, basisradius, relativGrad + 8), true, false);
         }
         pfeilspitze.Freeze();
         dc.DrawGeometry(stil.Grenze, null, pfeilspitze);
