@@ -267,10 +267,10 @@ public partial class SettingsWindow : Window
     {
         var m = Keyboard.Modifiers;
         uint r = 0;
-        if (m.HasFlag(ModifierKeys.Control)) r |= 0x0002; // MOD_CONTROL
-        if (m.HasFlag(ModifierKeys.Alt)) r |= 0x0001; // MOD_ALT
-        if (m.HasFlag(ModifierKeys.Shift)) r |= 0x0004; // MOD_SHIFT
-        if (m.HasFlag(ModifierKeys.Windows)) r |= 0x0008; // MOD_WIN
+        if (m.HasFlag(ModifierKeys.Control)) r |= Zusatztasten.Strg; // MOD_CONTROL
+        if (m.HasFlag(ModifierKeys.Alt)) r |= Zusatztasten.Alt; // MOD_ALT
+        if (m.HasFlag(ModifierKeys.Shift)) r |= Zusatztasten.Umschalt; // MOD_SHIFT
+        if (m.HasFlag(ModifierKeys.Windows)) r |= Zusatztasten.Windows; // MOD_WIN
         return r;
     }
 
