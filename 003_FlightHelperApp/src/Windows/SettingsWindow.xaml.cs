@@ -382,8 +382,8 @@ public partial class SettingsWindow : Window
     private void Kachel_Changed(object sender, RoutedEventArgs e)
     {
         if (_laedt || _ansichten is null) return;
-        if (sender is not CheckBox { Tag: Kachelart art }) return;
-        _ansichten.Umschalten(art, ((CheckBox)sender).IsChecked == true);
+        if (sender is not CheckBox { Tag: Kachelart art } box) return;
+        _ansichten.Umschalten(art, box.IsChecked == true);
         AnsichtHinweis.Text = _ansichten.Aktive.Mitgeliefert
             ? Sprache.T("Diese mitgelieferte Ansicht hast du verändert. „Auf Werkszustand zurücksetzen“ holt das Original zurück.")
             : Sprache.T("Diese Ansicht hast du selbst angelegt.");
