@@ -43,9 +43,9 @@ public sealed class AnsichtenViewModel : ObservableObject
             einstellung.Aktive,
             einstellung.FolgtFlugphase);
 
-        foreach (var androhtes in _verwaltung.Alle)
+        foreach (var ansicht in _verwaltung.Alle)
         {
-            Namen.Add(androhtes.Name);
+            Namen.Add(ansicht.Name);
         }
 
         UebersichtskarteAusblendenCommand = new RelayCommand(() => Ausblenden(Kachelart.Uebersichtskarte));
@@ -292,7 +292,7 @@ public sealed class AnsichtenViewModel : ObservableObject
     private void NamenAuffrischen()
     {
         Namen.Clear();
-        foreach (var androhtes in _verwaltung.Alle) Namen.Add(androhtes.Name);
+        foreach (var ansicht in _verwaltung.Alle) Namen.Add(ansicht.Name);
     }
 
     private void Neuaufbau()
@@ -353,10 +353,10 @@ public sealed class AnsichtenViewModel : ObservableObject
     {
         if (_auffrischenGeplant) return;
         _auffrischenGeplant = true;
-        var naechsterDurchgang = System.Windows.Application.Current?.Dispatcher;
-        if (naechsterDurchgang == null) { _auffrischenGeplant = false; return; }
+        var dispatcher = System.Windows.Application.Current?.Dispatcher;
+        if (dispatcher == null) { _auffrischenGeplant = false; return; }
 
-        naechsterDurchgang.BeginInvoke(() =>
+        dispatcher.BeginInvoke(() =>
         {
             _auffrischenGeplant = false;
             foreach (var kachel in AlleKacheln()) kachel.Auffrischen();
