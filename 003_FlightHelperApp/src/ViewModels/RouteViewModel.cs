@@ -296,13 +296,13 @@ public sealed class RouteViewModel : ObservableObject, IDisposable
 
             // Plätze bekommen einen Ring, der Rest bleibt punktförmig; der
             // nächste Wegpunkt wird hervorgehoben.
-            bool fasst = wp.Kind == RouteWaypointKind.Airport;
+            bool istPlatz = wp.Kind == RouteWaypointKind.Airport;
             // An empty next-waypoint id never highlights anything, not even a waypoint whose ident
             // is empty.
             bool naechster = _state != null
                 && _state.NextWaypointId.Length > 0
                 && string.Equals(_state.NextWaypointId, wp.Ident, StringComparison.OrdinalIgnoreCase);
-            points.Add(new RoutePoint(wp.Ident, lat.Value, lon.Value, fasst) { IsNext = naechster });
+            points.Add(new RoutePoint(wp.Ident, lat.Value, lon.Value, istPlatz) { IsNext = naechster });
         }
 
         // Die Liste zeigt den Plan, und zwar vollständig, bevor wir prüfen, ob
