@@ -345,7 +345,7 @@ public sealed class MainViewModel : ObservableObject, IDisposable
         // The flight plan names the approach airport; with its position known it replaces the
         // height-above-ground guess as the trigger for the approach phase.
         Zielangabe? ziel = Route.ZielKennung.Length > 0 && Airports.ByIdent.TryGetValue(Route.ZielKennung, out var zielplatz)
-            ? new Zielangabe(zielplatz.AltitudeMeters * 3.28084,
+            ? new Zielangabe(zielplatz.AltitudeMeters * Hoehenangabe.FussJeMeter,
                 GeoMath.DistanceNm(s.LatitudeDegrees, s.LongitudeDegrees, zielplatz.Latitude, zielplatz.Longitude))
             : null;
         var phase = _phasen.Update(s, ziel);
