@@ -185,28 +185,18 @@ public partial class MainWindow : Window
     {
         var liste = _viewModel.Checklist;
         var punkt = liste.SelectedItem;
-        var phase = _viewModel.Phase;
-        var liste1 = liste.ListTitle;
-        var fortschritt = liste.ProgressText;
-        var item = punkt?.Label ?? string.Empty;
-        var aktion = punkt?.Action ?? string.Empty;
-        var erledigt = punkt?.IsDone ?? false;
-        var funkrat = _viewModel.RadioAdvice;
-        var qnh = _viewModel.Qnh;
-        var rufzeichen = _viewModel.Callsign;
-        var lebt = _viewModel.IsLive;
         return new
         {
-            phase,
-            liste = liste1,
-            fortschritt,
-            punkt = item,
-            sollstellung = aktion,
-            erledigt,
-            funk = funkrat,
-            qnh,
-            rufzeichen,
-            verbunden = lebt,
+            phase = _viewModel.Phase,
+            liste = liste.ListTitle,
+            fortschritt = liste.ProgressText,
+            punkt = punkt?.Label ?? string.Empty,
+            sollstellung = punkt?.Action ?? string.Empty,
+            erledigt = punkt?.IsDone ?? false,
+            funk = _viewModel.RadioAdvice,
+            qnh = _viewModel.Qnh,
+            rufzeichen = _viewModel.Callsign,
+            verbunden = _viewModel.IsLive,
         };
     }
 
