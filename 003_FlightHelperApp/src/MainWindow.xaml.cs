@@ -220,7 +220,7 @@ public partial class MainWindow : Window
             parts.Add(Sprache.T("Piper: {0} Stimmen", PiperVoice.Models.Count));
         }
         // Before the server exists, _server is null and the part reads "aus".
-        parts.Add(_server?.IsRunning == true ? $"Stream Deck: Port {8731}" : Sprache.T("Stream Deck: aus"));
+        parts.Add(_server?.IsRunning == true ? $"Stream Deck: Port {LocalServer.Port}" : Sprache.T("Stream Deck: aus"));
         parts.Add(_joystick.Geraete.Count == 0
             ? Sprache.T("Joystick: keiner gefunden")
             : Sprache.T("Joystick: {0} Gerät(e), {1} Knöpfe belegt", _joystick.Geraete.Count, App.Settings.Joystick.Belegungen.Count));
