@@ -64,8 +64,6 @@ public sealed class Trimmbalken : FrameworkElement
             Senkrecht ? new Point(1, mitte) : new Point(mitte, 1),
             Senkrecht ? new Point(breite - 1, mitte) : new Point(mitte, hoehe - 1));
 
-        Brush grenze = stil.Grenze;
-        Brush leise = stil.Leise;
         // Anteil is clamped to -1..1; values within 0.0001 of zero leave only the frame and centre
         // line.
         double anteil = Math.Clamp(Anteil, -1.0, 1.0);
@@ -80,7 +78,7 @@ public sealed class Trimmbalken : FrameworkElement
         double laenge = Math.Max(Math.Abs(anteil) * (mitte - 2), 2);
         // Neutral true draws the bar in the quiet Leise colour, otherwise in Grenze; Neutral
         // defaults to true.
-        Brush farbe = Neutral ? leise : grenze;
+        Brush farbe = Neutral ? stil.Leise : stil.Grenze;
         if (Senkrecht)
         {
             // positiv wächst der Balken von der Mitte nach oben, negativ nach unten
