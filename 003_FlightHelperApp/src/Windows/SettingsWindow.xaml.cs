@@ -267,10 +267,10 @@ public partial class SettingsWindow : Window
     {
         var m = Keyboard.Modifiers;
         uint r = 0;
-        if (m.HasFlag(ModifierKeys.Control)) r |= 0x0002; // MOD_CONTROL
-        if (m.HasFlag(ModifierKeys.Alt)) r |= 0x0001; // MOD_ALT
-        if (m.HasFlag(ModifierKeys.Shift)) r |= 0x0004; // MOD_SHIFT
-        if (m.HasFlag(ModifierKeys.Windows)) r |= 0x0008; // MOD_WIN
+        if (m.HasFlag(ModifierKeys.Control)) r |= Zusatztasten.Strg; // MOD_CONTROL
+        if (m.HasFlag(ModifierKeys.Alt)) r |= Zusatztasten.Alt; // MOD_ALT
+        if (m.HasFlag(ModifierKeys.Shift)) r |= Zusatztasten.Umschalt; // MOD_SHIFT
+        if (m.HasFlag(ModifierKeys.Windows)) r |= Zusatztasten.Windows; // MOD_WIN
         return r;
     }
 
@@ -382,8 +382,8 @@ public partial class SettingsWindow : Window
     private void Kachel_Changed(object sender, RoutedEventArgs e)
     {
         if (_laedt || _ansichten is null) return;
-        if (sender is not CheckBox { Tag: Kachelart art }) return;
-        _ansichten.Umschalten(art, ((CheckBox)sender).IsChecked == true);
+        if (sender is not CheckBox { Tag: Kachelart art } box) return;
+        _ansichten.Umschalten(art, box.IsChecked == true);
         AnsichtHinweis.Text = _ansichten.Aktive.Mitgeliefert
             ? Sprache.T("Diese mitgelieferte Ansicht hast du verändert. „Auf Werkszustand zurücksetzen“ holt das Original zurück.")
             : Sprache.T("Diese Ansicht hast du selbst angelegt.");
