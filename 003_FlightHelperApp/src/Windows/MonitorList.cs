@@ -36,7 +36,7 @@ internal static class MonitorList
         public string DeviceName;
     }
 
-    private const int MONITORINFOF_PRIMARY = 0x00000001;
+    private const int MonitorInfoPrimary = 0x00000001;
 
     public static IReadOnlyList<MonitorEntry> All()
     {
@@ -55,7 +55,7 @@ internal static class MonitorList
                     info.DeviceName,
                     info.Monitor,
                     info.WorkArea,
-                    (info.Flags & MONITORINFOF_PRIMARY) != 0));
+                    (info.Flags & MonitorInfoPrimary) != 0));
             }
             // Returning true keeps the enumeration going to the next monitor.
             return true;

@@ -46,12 +46,12 @@ internal static class NativeWindowPlacement
     }
 
     /// <summary>
-    /// Values for ShowCmd. Set turns SW_SHOWMINIMIZED into SW_SHOWNORMAL, while normal and maximized
+    /// Values for ShowCmd. Set turns SwShowMinimized into SwShowNormal, while normal and maximized
     /// pass through unchanged.
     /// </summary>
-    public const int SW_SHOWNORMAL = 1;
-    public const int SW_SHOWMINIMIZED = 2;
-    public const int SW_SHOWMAXIMIZED = 3;
+    public const int SwShowNormal = 1;
+    public const int SwShowMinimized = 2;
+    public const int SwShowMaximized = 3;
 
     [DllImport("user32.dll", SetLastError = true)]
     private static extern bool GetWindowPlacement(nint hWnd, ref WindowPlacement placement);
@@ -76,7 +76,7 @@ internal static class NativeWindowPlacement
             Length = Marshal.SizeOf<WindowPlacement>(),
             Flags = 0,
             // Ein Overlay, das mit dem Programm startet, ist nie gleich minimiert.
-            ShowCmd = showCmd == SW_SHOWMINIMIZED ? SW_SHOWNORMAL : showCmd,
+            ShowCmd = showCmd == SwShowMinimized ? SwShowNormal : showCmd,
             NormalPosition = normalPosition,
         };
         SetWindowPlacement(handle, ref placement);

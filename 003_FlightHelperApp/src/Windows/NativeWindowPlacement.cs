@@ -34,9 +34,9 @@ internal static class NativeWindowPlacement
         public Rect NormalPosition;
     }
 
-    public const int SW_SHOWNORMAL = 1;
-    public const int SW_SHOWMINIMIZED = 2;
-    public const int SW_SHOWMAXIMIZED = 3;
+    public const int SwShowNormal = 1;
+    public const int SwShowMinimized = 2;
+    public const int SwShowMaximized = 3;
 
     [DllImport("user32.dll", EntryPoint = "GetWindowPlacement", SetLastError = true)]
     private static extern bool GetWindowPlacement(nint hWnd, ref WindowPlacement placement);
@@ -62,7 +62,7 @@ internal static class NativeWindowPlacement
         {
             Length = Marshal.SizeOf<WindowPlacement>(),
             Flags = 0,
-            ShowCmd = showCmd == SW_SHOWMINIMIZED ? SW_SHOWNORMAL : showCmd,
+            ShowCmd = showCmd == SwShowMinimized ? SwShowNormal : showCmd,
             NormalPosition = normalPosition
         };
 

@@ -18,10 +18,10 @@ namespace FlightHelper.App.Windows;
 /// </summary>
 public partial class OverlayWindow : Window
 {
-    private const int GWL_EXSTYLE = -20;
-    private const uint WS_EX_TRANSPARENT = 0x00000020; // Klicks gehen durch
-    private const uint WS_EX_NOACTIVATE = 0x08000000;  // holt keinen Fokus
-    private const uint WS_EX_TOOLWINDOW = 0x00000080;  // nicht in Alt‑Tab
+    private const int GwlExstyle = -20;
+    private const uint WsExTransparent = 0x00000020; // Klicks gehen durch
+    private const uint WsExNoactivate = 0x08000000;  // holt keinen Fokus
+    private const uint WsExToolwindow = 0x00000080;  // nicht in Alt‑Tab
 
     [DllImport("user32.dll", SetLastError = true)]
     private static extern uint GetWindowLong(nint hWnd, int nIndex);
@@ -131,10 +131,10 @@ public partial class OverlayWindow : Window
         var griff = new WindowInteropHelper(this).Handle;
         if (griff == nint.Zero) return;
 
-        var ex = GetWindowLong(griff, GWL_EXSTYLE) | WS_EX_NOACTIVATE | WS_EX_TOOLWINDOW;
-        if (_bearbeiten) ex &= ~WS_EX_TRANSPARENT;
-        else ex |= WS_EX_TRANSPARENT;
-        SetWindowLong(griff, GWL_EXSTYLE, ex);
+        var ex = GetWindowLong(griff, GwlExstyle) | WsExNoactivate | WsExToolwindow;
+        if (_bearbeiten) ex &= ~WsExTransparent;
+        else ex |= WsExTransparent;
+        SetWindowLong(griff, GwlExstyle, ex);
     }
 
     private Panel Inhalt(OverlayArt art) => art switch

@@ -129,8 +129,8 @@ public partial class OverlayWindow : Window
         var handle = new WindowInteropHelper(this).Handle;
         if (handle == IntPtr.Zero) return;
 
-        var neu = GetWindowLong(handle, GWL_EXSTYLE) | WS_EX_NOACTIVATE | WS_EX_TOOLWINDOW;
-        SetWindowLong(handle, GWL_EXSTYLE, _bearbeiten ? (neu & ~WS_EX_TRANSPARENT) : (neu | WS_EX_TRANSPARENT));
+        var neu = GetWindowLong(handle, GwlExstyle) | WsExNoactivate | WsExToolwindow;
+        SetWindowLong(handle, GwlExstyle, _bearbeiten ? (neu & ~WsExTransparent) : (neu | WsExTransparent));
     }
 
     private Panel Inhalt(OverlayArt art) => art switch
@@ -172,8 +172,8 @@ public partial class OverlayWindow : Window
     [DllImport("user32.dll", EntryPoint = "SetWindowLong", SetLastError = true)]
     private static extern uint SetWindowLong(IntPtr hWnd, int nIndex, uint dwNewLong);
 
-    private const int GWL_EXSTYLE = -20;
-    private const uint WS_EX_TRANSPARENT = 0x20;
-    private const uint WS_EX_NOACTIVATE = 0x08000000;
-    private const uint WS_EX_TOOLWINDOW = 0x80;
+    private const int GwlExstyle = -20;
+    private const uint WsExTransparent = 0x20;
+    private const uint WsExNoactivate = 0x08000000;
+    private const uint WsExToolwindow = 0x80;
 }
