@@ -29,7 +29,7 @@ public sealed class AnflugkarteView : FrameworkElement
         set => SetValue(SichtProperty, value);
     }
 
-    private static readonly CultureInfo Kultur = CultureInfo.GetCultureInfo("de-DE");
+    private static readonly CultureInfo De = CultureInfo.GetCultureInfo("de-DE");
 
     /// <summary>Kleinster gezeigter Bereich in Meilen, damit am Platz die Bahn nicht riesig wird.</summary>
     private const double MinBereichNm = 1.5;
@@ -85,18 +85,18 @@ public sealed class AnflugkarteView : FrameworkElement
         if (hilfe is { Brauchbar: true })
         {
             var gleit = hilfe.HatGleitweg && hilfe.GleitwinkelGrad > 0
-                ? $" · {hilfe.GleitwinkelGrad.ToString("N1", Kultur)}°"
+                ? $" · {hilfe.GleitwinkelGrad.ToString("N1", De)}°"
                 : " · ohne Gleitweg";
-            Schreiben(dc, $"ILS {hilfe.Megahertz.ToString("F2", Kultur)} · Kurs {hilfe.LandekursMissweisend:F0}°{gleit}",
+            Schreiben(dc, $"ILS {hilfe.Megahertz.ToString("F2", De)} · Kurs {hilfe.LandekursMissweisend:F0}°{gleit}",
                 akzent, 11, 8, 30);
         }
 
-        Schreiben(dc, $"{sicht.HoeheFuss.ToString("N0", Kultur)} ft", text, 13, 8, hoehe - 20, vonUnten: true);
+        Schreiben(dc, $"{sicht.HoeheFuss.ToString("N0", De)} ft", text, 13, 8, hoehe - 20, vonUnten: true);
         var abwaerts = sicht.HoeheFuss - (plan.PlatzhoeheFuss + 1000);
         if (Math.Abs(abwaerts) >= 100)
         {
-            Schreiben(dc, abwaerts > 0 ? $"{abwaerts.ToString("N0", Kultur)} ft über Platzrundenhöhe"
-                                       : $"{(-abwaerts).ToString("N0", Kultur)} ft darunter",
+            Schreiben(dc, abwaerts > 0 ? $"{abwaerts.ToString("N0", De)} ft über Platzrundenhöhe"
+                                       : $"{(-abwaerts).ToString("N0", De)} ft darunter",
                 abwaerts > 0 ? warn : leise, 11, 8, hoehe - 4, vonUnten: true);
         }
     }
@@ -143,7 +143,7 @@ public sealed class AnflugkarteView : FrameworkElement
             var nach = aufSchirm(bein.Nach);
             dc.DrawLine(stift, von, nach);
             dc.DrawEllipse(farbe, null, nach, 3, 3);
-            Schreiben(dc, $"{bein.SollhoeheFuss.ToString("N0", Kultur)} ft", text, 11, nach.X + 6, nach.Y - 14);
+            Schreiben(dc, $"{bein.SollhoeheFuss.ToString("N0", De)} ft", text, 11, nach.X + 6, nach.Y - 14);
             Schreiben(dc, bein.Name, leise, 9, nach.X + 6, nach.Y + 1);
         }
     }
@@ -180,7 +180,7 @@ public sealed class AnflugkarteView : FrameworkElement
         bool mittig = false, bool vonUnten = false)
     {
         if (string.IsNullOrEmpty(inhalt)) return;
-        var ft = new FormattedText(inhalt, Kultur, FlowDirection.LeftToRight,
+        var ft = new FormattedText(inhalt, De, FlowDirection.LeftToRight,
             Instrumentenstil.Beschriftung, groesse, pinsel, 1.25);
         if (mittig)
         {

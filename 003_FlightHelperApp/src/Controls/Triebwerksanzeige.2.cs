@@ -42,7 +42,7 @@ public sealed class Triebwerksanzeige : FrameworkElement
         set => SetValue(GeschwindigkeitKmhProperty, value);
     }
 
-    private static readonly CultureInfo Kultur = CultureInfo.GetCultureInfo("de-DE");
+    private static readonly CultureInfo De = CultureInfo.GetCultureInfo("de-DE");
 
     /// <summary>
     /// Die Skala läuft über 240° von −120° bis +120°, unten offen.
@@ -104,8 +104,8 @@ public sealed class Triebwerksanzeige : FrameworkElement
             if (volle && !(radius < 34))
             {
                 var zahl = bild.Skala == Triebwerksskala.Zehnstel
-                    ? (wert / 100).ToString("N0", Kultur)
-                    : wert.ToString("N0", Kultur);
+                    ? (wert / 100).ToString("N0", De)
+                    : wert.ToString("N0", De);
                 var stelle = Instrumentenstil.AufDemRing(mitte, radius * 0.72, winkel);
                 Instrumentenstil.Schreiben(dc, zahl, stil.Schrift, Math.Max(8, radius * 0.15),
                     stelle.X, stelle.Y, true, true, false);

@@ -19,7 +19,7 @@ namespace FlightHelper.App.ViewModels;
 /// </summary>
 public sealed class RouteViewModel : ObservableObject, IDisposable
 {
-	private static readonly CultureInfo Kultur = CultureInfo.GetCultureInfo("de-DE");
+	private static readonly CultureInfo De = CultureInfo.GetCultureInfo("de-DE");
 	private readonly Func<IReadOnlyDictionary<string, AirportInfo>> _airportLookup;
 	private readonly DispatcherTimer _debounce;
 	private FileSystemWatcher? _watcher;
@@ -223,7 +223,7 @@ public sealed class RouteViewModel : ObservableObject, IDisposable
 
 		var parts = new List<string>();
 		if (_route.PlanType.Length > 0) parts.Add(_route.PlanType);
-		parts.Add(total.ToString("N0", Kultur) + " nm");
+		parts.Add(total.ToString("N0", De) + " nm");
 		if (_route.DepartureRunway.Length > 0 || _route.ArrivalRunway.Length > 0)
 			parts.Add($"Piste {_route.DepartureRunway} → {_route.ArrivalRunway}".Replace("  ", " "));
 		if (_route.IsDirect) parts.Add("Direktflug");

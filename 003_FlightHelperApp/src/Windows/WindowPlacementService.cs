@@ -108,6 +108,6 @@ public sealed class WindowPlacementService
 
         // A saved ShowCmd of 3 is passed on; any other value, including no saved placement,
         // becomes 1.
-        NativeWindowPlacement.Set(handle, placement, _settings.Window?.ShowCmd == NativeWindowPlacement.SW_SHOWMAXIMIZED ? NativeWindowPlacement.SW_SHOWMAXIMIZED : NativeWindowPlacement.SW_SHOWNORMAL);
+        NativeWindowPlacement.Set(handle, placement, _settings.Window?.ShowCmd == NativeWindowPlacement.SwShowMaximized ? NativeWindowPlacement.SwShowMaximized : NativeWindowPlacement.SwShowNormal);
     }
 }
