@@ -1,3 +1,0 @@
-using FlightHelper.Core.Model;
-
-namespace FlightHelper.Core.Flight;
