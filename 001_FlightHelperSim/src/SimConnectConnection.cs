@@ -45,7 +45,7 @@ public sealed class SimConnectConnection : ISimConnection
     private TankwerteBlock? _tankwerte;
 
     /// <summary>Fuß je Meter.</summary>
-    private const double FussJeMeter = 3.28084;
+    private const double FussJeMeter = FlightHelper.Core.Flight.Hoehenangabe.FussJeMeter;
     /// <summary>Meter je Seemeile.</summary>
     private const double MetersPerNauticalMile = 1852.0;
 

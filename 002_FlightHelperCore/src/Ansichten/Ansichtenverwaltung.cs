@@ -38,12 +38,10 @@ public sealed class Ansichtenverwaltung
         string? aktive,
         bool folgtFlugphase)
     {
-        var liste = gespeichert is null ? null : gespeichert.ToList();
-        _ansichten = Zusammenfuehren(liste);
-        var bekannt = bekannteKacheln is null ? null : bekannteKacheln.ToList();
+        _ansichten = Zusammenfuehren(gespeichert?.ToList());
         // This must run after the merge, so the new tiles reach the list that is actually kept,
         // saved and fresh default views alike.
-        NachgereichteEinblenden(bekannt);
+        NachgereichteEinblenden(bekannteKacheln?.ToList());
 
         // An unknown or stale name falls back to the first entry, the view named
         // Ansichtsvorgaben.AllesName.

@@ -144,7 +144,7 @@ public static class Sinkflugrechner
     /// </summary>
     public static string Hinweis(Sinkflugplan plan, string ziel)
     {
-        string woin = ziel.Length > 0
+        string wohin = ziel.Length > 0
             ? Sprache.T("nach {0}", ziel)
             : Sprache.T("zum Zielplatz");
 
@@ -152,18 +152,18 @@ public static class Sinkflugrechner
         {
             Sinkflugstand.NochNichtSinken => Sprache.T(
                 "{0}: {1} abzubauen, dafür braucht es {2} NM (300 ft je Meile). Am Sinkbeginn die Leistung zurücknehmen, nicht die Nase drücken.",
-                woin,
+                wohin,
                 Fuss(plan.AbzubauenFuss),
                 plan.StreckeNoetigNm.ToString("N1", Kultur)
             ),
             Sinkflugstand.JetztSinken => Sprache.T(
                 "{0}: {1} bis auf Platzrundenhöhe (1000 ft über dem Platz). Leistung zurück und diese Rate halten.",
-                woin,
+                wohin,
                 Fuss(plan.AbzubauenFuss)
             ),
             Sinkflugstand.ZuHoch => Sprache.T(
                 "{0}: {1} auf der Reststrecke — mehr, als ein ruhiger Sinkflug hergibt. Entweder eine Schleife fliegen und dabei sinken oder mit mehr Rate und wenig Leistung herunter, aber die Geschwindigkeit im Auge behalten.",
-                woin,
+                wohin,
                 Fuss(plan.AbzubauenFuss)
             ),
             _ => Sprache.T("Du bist schon auf Platzrundenhöhe oder tiefer — hier ist nichts mehr zu planen."),

@@ -17,10 +17,10 @@ public static class Tastenkuerzel
     /// <summary>
     /// These bits combine in zusatztasten. Example: 3 means Alt and Ctrl together.
     /// </summary>
-    private const uint ZusatzAlt = 1u;
-    private const uint ZusatzStrg = 2u;
-    private const uint ZusatzUmschalt = 4u;
-    private const uint ZusatzWindows = 8u;
+    private const uint ZusatzAlt = Zusatztasten.Alt;
+    private const uint ZusatzStrg = Zusatztasten.Strg;
+    private const uint ZusatzUmschalt = Zusatztasten.Umschalt;
+    private const uint ZusatzWindows = Zusatztasten.Windows;
 
     /// <summary>
     /// Tasten, die für sich allein nichts eingeben.

@@ -46,7 +46,7 @@ public static class Anflugplaner
     /// <summary>
     /// Feet per metre, used to turn the field elevation in metres into feet.
     /// </summary>
-    private const double FussJeMeter = 3.28084;
+    private const double FussJeMeter = Flight.Hoehenangabe.FussJeMeter;
 
     /// <summary>Die Piste, auf die man zufliegt: ein Ende, auf dem gelandet werden darf, dann das mit dem meisten Gegenwind; bei gleichem Gegenwind die längste.</summary>
     /// <returns>Die Piste und ob man sie in Kopf- oder Schwanzrichtung anfliegt; <see langword="null"/>, wenn es keine Piste gibt.</returns>
@@ -157,8 +157,8 @@ public static class Anflugplaner
         if (s.OnGround) { return 0; }                    // am Boden ist man am Platz, nicht auf der Platzrunde
         // Only legs without Vorbereitung count, which leaves out the overflight; their total
         // length times 300 ft per nm is the height the circuit itself absorbs.
-        double endanflug = beine.Where(b => !b.Vorbereitung).Sum(b => b.LaengeNm);
-        double rest = abzubauen - endanflug * FussJeNmEndanflug;
+        double platzrundeNm = beine.Where(b => !b.Vorbereitung).Sum(b => b.LaengeNm);
+        double rest = abzubauen - platzrundeNm * FussJeNmEndanflug;
         if (rest <= 0) { return 0; }
         // Leftover height in 1,400 ft steps, rounded up and capped at two. E.g. 3,000 ft to lose
         // over 5 nm of legs leaves 1,500 ft, and ceil(1,500/1,400) gives 2 loops; 4,000 ft also

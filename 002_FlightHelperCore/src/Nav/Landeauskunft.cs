@@ -13,7 +13,7 @@ public sealed record Pistenauskunft(string Wert, string Hinweis);
 public static class Landeauskunft
 {
     /// <summary>Meter in Fuß.</summary>
-    private const double FussJeMeter = 3.28084;
+    private const double FussJeMeter = Flight.Hoehenangabe.FussJeMeter;
 
     private static readonly CultureInfo De = CultureInfo.GetCultureInfo("de-DE");
 

@@ -26,7 +26,7 @@ public static class RadioAdvisor
             return null;
         }
 
-        var preference = phase switch
+        var (kinds, reason) = phase switch
         {
             FlightPhase.Preflight => (new[]
             {
@@ -70,8 +70,6 @@ public static class RadioAdvisor
 
             _ => (Array.Empty<FrequencyKind>(), string.Empty),
         };
-
-        var (kinds, reason) = preference;
 
         // Die Reihenfolge der Liste ist die Bevorzugung; der erste
         // brauchbare Kanal gewinnt.
