@@ -112,7 +112,7 @@ public sealed class AnflugkarteView : FrameworkElement
         Schreiben(dc, sicht.HoeheFuss.ToString("N0", Kultur) + " ft", text, 13, 8, h - 20, vonUnten: true);
         // Circuit height is taken as field elevation plus 1000 ft; field 500 ft at 2100 ft gives
         // 600 ft above.
-        double ueberRunde = sicht.HoeheFuss - (plan.PlatzhoeheFuss + 1000);
+        double ueberRunde = sicht.HoeheFuss - (plan.PlatzhoeheFuss + Anflugplaner.PlatzrundeFuss);
         // Deviations under 100 ft, e.g. 1450 ft against 1500 ft, produce no line.
         if (Math.Abs(ueberRunde) >= 100)
             Schreiben(dc, ueberRunde > 0

@@ -62,9 +62,7 @@ public partial class Farbwaehler : UserControl
     /// <summary>"#RRGGBB" oder "RRGGBB" als Farbe festsetzen.</summary>
     public void Setzen(string hex, bool alsBisher = true)
     {
-        var farbe = AusHex(hex);
-
-        if (farbe is not Color c)
+        if (AusHex(hex) is not Color c)
             return;
 
         Setzen(c, alsBisher);
@@ -73,14 +71,14 @@ public partial class Farbwaehler : UserControl
     /// <summary>Wandelt "#RRGGBB" oder "RRGGBB" in eine Farbe um, wenn möglich.</summary>
     public static Color? AusHex(string hex)
     {
-        var hier = hex?.Trim().TrimStart('#');
+        var ziffern = hex?.Trim().TrimStart('#');
 
-        if (hier is not { Length: 6 } || !hier.All(Uri.IsHexDigit))
+        if (ziffern is not { Length: 6 } || !ziffern.All(Uri.IsHexDigit))
             return null;
 
-        var r = byte.Parse(hier[0..2], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-        var g = byte.Parse(hier[2..4], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-        var b = byte.Parse(hier[4..6], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+        var r = byte.Parse(ziffern[0..2], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+        var g = byte.Parse(ziffern[2..4], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+        var b = byte.Parse(ziffern[4..6], NumberStyles.HexNumber, CultureInfo.InvariantCulture);
 
         return Color.FromRgb(r, g, b);
     }
@@ -145,11 +143,8 @@ public partial class Farbwaehler : UserControl
         if (_aktualisiert)
             return;
 
-        var (ton, saettigung, helligkeit) = NachHsv(
+        (_farbton, _saettigung, _helligkeit) = NachHsv(
             Color.FromRgb((byte)ReglerR.Value, (byte)ReglerG.Value, (byte)ReglerB.Value));
-        _farbton = ton;
-        _saettigung = saettigung;
-        _helligkeit = helligkeit;
         Uebernehmen();
     }
 

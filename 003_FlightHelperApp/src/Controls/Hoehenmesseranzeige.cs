@@ -85,16 +85,16 @@ public sealed class Hoehenmesseranzeige : FrameworkElement
 
         for (double feet = 0; feet < 999.99; feet += Nebenschritt)
         {
-            var wert = Math.Abs(feet % Hauptschritt) < 0.01;
+            var haupt = Math.Abs(feet % Hauptschritt) < 0.01;
 
             // Ein Umlauf sind 1000 Fuß, die Zahlen stehen in Hunderten.
             var winkel = feet / 1000.0 * 360.0;
 
-            if (!wert && radius < 34)
+            if (!haupt && radius < 34)
                 continue; // zu klein für feine Striche
-            stil.Marke(dc, mitte, ring, winkel, wert);
+            stil.Marke(dc, mitte, ring, winkel, haupt);
 
-            if (wert && radius >= 30)
+            if (haupt && radius >= 30)
             {
                 var stelle = Instrumentenstil.AufDemRing(mitte, radius * 0.74, winkel);
                 Instrumentenstil.Schreiben(dc, (feet / Hauptschritt).ToString("0"), stil.Schrift,

@@ -204,7 +204,7 @@ public sealed class Triebwerksanzeige : FrameworkElement
         Instrumentenstil.Bogen(dc, mitte, ringmitte, Anfangswinkel, Anfangswinkel + Skalenbogen, stil.Zifferblatt, ringbreite, false);
         Instrumentenstil.Bogen(dc, mitte, innen, Anfangswinkel, Anfangswinkel + Skalenbogen, stil.Linie, 1, false);
         // zehn bis 35 inHg: jede Fünf ein Strich, jede Zehn ein langer
-        for (double wert = 10; wert <= 35.01; wert += 5)
+        for (double wert = Triebwerksbild.LadedruckAnfang; wert <= 35.01; wert += 5)
         {
             // Strokes at 10, 20 and 30 reach 85% into the ring, those at 15, 25 and 35 half.
             bool haupt = Math.Abs(wert % 10) < 0.010;
@@ -251,7 +251,7 @@ public sealed class Triebwerksanzeige : FrameworkElement
 
     /// <summary>Die Stellung auf der Ladedruckskala in Winkeln — sie reicht nur von 10 bis 35.</summary>
     private static double Ladedruckwinkel(double wert) =>
-        Anfangswinkel + Skalenbogen * Math.Clamp((wert - 10) / 25, 0, 1);
+        Anfangswinkel + Skalenbogen * Math.Clamp((wert - Triebwerksbild.LadedruckAnfang) / (Triebwerksbild.LadedruckEnde - Triebwerksbild.LadedruckAnfang), 0, 1);
 
     private static void Propellerring(DrawingContext dc, Instrumentenstil stil, Point mitte, double radius, double? prozent)
     {

@@ -128,8 +128,8 @@ public sealed class ChecklistViewModel : ObservableObject
             var gesamt = Items.Count(i => !i.IsNote);
             if (gesamt == 0) return string.Empty;
 
-            var gepruft = Items.Count(i => i is not null && !i.IsNote && i.IsDone);
-            return Sprache.T("{0} von {1}", gepruft, gesamt);
+            var geprueft = Items.Count(i => i is not null && !i.IsNote && i.IsDone);
+            return Sprache.T("{0} von {1}", geprueft, gesamt);
         }
     }
 

@@ -139,11 +139,11 @@ public sealed class RouteViewModel : ObservableObject, IDisposable
         // against 4, also showing the sim's current index); otherwise the unresolved idents;
         // otherwise the planned approach alone, with its leading space-and-dash prefix trimmed. A
         // zero count or an empty plan list skips the first case.
-        var abweichend = _state?.WaypointCount ?? 0;
+        var simWegpunkte = _state?.WaypointCount ?? 0;
         WegpunkteHinweis =
-            abweichend > namen.Count && namen.Count > 0
+            simWegpunkte > namen.Count && namen.Count > 0
                 ? Sprache.T("Der Simulator führt {0} Wegpunkte, die Flugplandatei nennt {1}{2}. Gerade dran ist Nummer {3}.",
-                    abweichend, namen.Count, Platzrundentext(), _state?.WaypointIndex)
+                    simWegpunkte, namen.Count, Platzrundentext(), _state?.WaypointIndex)
             : fehlend.Count > 0
                 ? Sprache.T("Für diese Punkte fehlen noch die Koordinaten: {0}. Sie erscheinen, sobald der Simulator die Plätze geladen hat.",
                     string.Join(", ", fehlend))

@@ -392,8 +392,7 @@ public partial class SettingsWindow : Window
     private void AnsichtLoeschen_Click(object sender, RoutedEventArgs e)
     {
         if (_ansichten is null) return;
-        var name = _ansichten.AktiverName;
-        if (!_ansichten.Loeschen(name)) return;
+        if (!_ansichten.Loeschen(_ansichten.AktiverName)) return;
         _laedt = true;
         AnsichtWahl.SelectedItem = _ansichten.AktiverName;
         _laedt = false;
@@ -480,8 +479,8 @@ public partial class SettingsWindow : Window
 
         var regler = new Slider
         {
-            Minimum = 0.75, Maximum = 1.25,
-            TickFrequency = 0.05, // 75, 80, 85 … 125 — so viele gibt es, mehr Schritte braucht man nicht
+            Minimum = OverlaySettings.KleinsteSkalierung, Maximum = OverlaySettings.GroesteSkalierung,
+            TickFrequency = OverlaySettings.Skalierungsschritt, // 75, 80, 85 … 125 — so viele gibt es, mehr Schritte braucht man nicht
             IsSnapToTickEnabled = true,
             Value = wert,
             VerticalAlignment = VerticalAlignment.Center,
